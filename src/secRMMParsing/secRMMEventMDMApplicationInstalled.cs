@@ -1,0 +1,101 @@
+using System;
+using System.Diagnostics.Eventing;
+using System.Diagnostics.Eventing.Reader;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace secRMMParsing
+{
+    /// <summary>
+    /// For MDM application installed event
+    /// </summary>
+    [Serializable()]
+    public class secRMMEventMDMApplicationInstalled : secRMMEventBaseClass
+    {
+
+        #region fields
+        /// <summary>
+        /// The app hash is on line 3 and the user follows on line 4, the reverse of the order used
+        /// by most device events.
+        /// </summary>
+        private const int m_intLineForSourceFile = 3; // source file hash
+        private const int m_intLineForUser = 4;
+        private const int m_intLineForAdditionalEventInfo = 5;
+
+        public const string m_stringEventName = "APP INSTALLED";
+
+        private const string m_stringAdditionalEventInfoTag = "Additional Event Info: ";
+        #endregion
+
+        public secRMMEventMDMApplicationInstalled(long longInstanceId_in, DateTime DateTimeGenerated_in, string stringMachineName_in,
+            string stringMessage_in)
+            :
+            base(longInstanceId_in, DateTimeGenerated_in, stringMachineName_in, stringMessage_in, m_stringEventName)
+        {
+        }
+
+        /// <summary>
+        /// Add Uncommon data
+        /// </summary>
+        public override void AddUnCommonData()
+        {
+            string stringAdditionalInfo = "";
+            ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
+            ProcessDeviceData(m_ArrayOfMessageLines[secRMMEventBaseClass.m_intLineForDevice]);
+            // Only the source file slot is filled, with the hash; the target file slot stays
+            // empty.
+            ProcessFilesData("", m_ArrayOfMessageLines[m_intLineForSourceFile]);
+            ProcessProgramData("");
+            ProcessMessageData("");
+            ProcessPropertyAndConfigurationData("", "", "", "", "", "");
+
+            // Reading the optional tagged line is delegated to the base helper instead of being
+            // checked inline.
+            stringAdditionalInfo = PreProcessAdditionalInfoData(m_intLineForAdditionalEventInfo, m_stringAdditionalEventInfoTag);
+
+            ProcessAdditionalInfoData(stringAdditionalInfo);
+        }
+
+        /// <summary>
+        /// Checks if the particular column is supported by this type of event
+        /// </summary>
+        /// <param name="intColumnNumber_in">Column to check for support by this event type</param>
+        /// <returns>True if column is supported by event type</returns>
+        public override bool SupportsColumn(int intColumnNumber_in)
+        {
+            bool blRetVal = true;
+
+            bool blIsExist = SupportsColumnCommon(intColumnNumber_in);
+
+            // if not a common column item check if this item specifically applies to this type of event
+            if (!blIsExist)
+            {
+                switch ((secRMMEventBaseClass.FieldOffset)intColumnNumber_in)
+                {
+                    case secRMMEventBaseClass.FieldOffset.User:
+                    case secRMMEventBaseClass.FieldOffset.UserSID:
+                    case secRMMEventBaseClass.FieldOffset.Drive:
+                    case secRMMEventBaseClass.FieldOffset.Volume:
+                    case secRMMEventBaseClass.FieldOffset.DeviceDescription:
+                    case secRMMEventBaseClass.FieldOffset.InternalID:
+                    case secRMMEventBaseClass.FieldOffset.SerialNumber:
+                    case secRMMEventBaseClass.FieldOffset.Model:
+                    case secRMMEventBaseClass.FieldOffset.TargetFile:
+                    case secRMMEventBaseClass.FieldOffset.SourceFile:
+                    case secRMMEventBaseClass.FieldOffset.SourceFileSize:
+                    case secRMMEventBaseClass.FieldOffset.SourceFileLastWrite:
+                    case secRMMEventBaseClass.FieldOffset.ProgramName:
+                    case secRMMEventBaseClass.FieldOffset.ProgramPID:
+                    case secRMMEventBaseClass.FieldOffset.AdditionalProgramInfo:
+                        blRetVal = true;
+                        break;
+                    default:
+                        blRetVal = false;
+                        break;
+                }
+            }
+
+            return blRetVal;
+        }
+
+    }
+}

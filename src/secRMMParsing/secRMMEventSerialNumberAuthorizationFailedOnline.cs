@@ -1,0 +1,106 @@
+using System;
+
+namespace secRMMParsing
+{
+    /// <summary>
+    /// Parses a serial number authorization failure with no file involved: device on line 1, user
+    /// on line 3, optional additional info on line 4.
+    /// </summary>
+    [Serializable()]
+    public class secRMMEventSerialNumberAuthorizationFailedOnline : secRMMEventBaseClass
+	{
+		private const int m_intLineForUser = 3;
+		private const int m_intLineForAdditionalEventInfo = 4;
+
+		//changing these strings requires corresponding changes in secRMM.cpp for the sake of localization
+		public const string m_stringEventName = @"SERIAL # AUTHORIZATION";
+		private const string m_stringAdditionalEventInfoTag = @"Additional Event Info: ";
+		
+		public secRMMEventSerialNumberAuthorizationFailedOnline(long longInstanceId_in,
+			DateTime DateTimeGenerated_in,
+			string stringMachineName_in,
+			string stringMessage_in) : base(longInstanceId_in,
+                                            DateTimeGenerated_in,
+                                            stringMachineName_in,
+                                            stringMessage_in,
+                                            m_stringEventName)
+		{
+		}
+
+		//this function parses out the uncommon parts of the event message
+		override public void AddUnCommonData()
+		{
+		    string stringAdditionalEventInfo = "";
+			// Lines 1 and 3 are read without a length check, so the message must have at least
+			// four lines.
+			ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
+
+			ProcessDeviceData(m_ArrayOfMessageLines[1]);
+
+			ProcessFilesData("", "");
+
+			ProcessProgramData("");
+
+			ProcessMessageData("");
+
+			ProcessPropertyAndConfigurationData("", "", "", "", "", "");
+
+			// Additional info is taken only when line 4 exists and contains the tag, found
+			// case-insensitively; otherwise it stays empty.
+			if (m_ArrayOfMessageLines.Length >= m_intLineForAdditionalEventInfo + 1)
+			{
+				if (m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].IndexOf(m_stringAdditionalEventInfoTag, StringComparison.CurrentCultureIgnoreCase) != -1)
+				{
+					// Replace is case-sensitive, so a tag matched only by ignoring case is left in
+					// the text.
+					stringAdditionalEventInfo = m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].Replace(m_stringAdditionalEventInfoTag, "");
+				}
+			}
+
+			ProcessAdditionalInfoData(stringAdditionalEventInfo);
+		}
+
+		public override bool SupportsColumn(int intColumnNumber_in)
+		{
+		  bool boolRetVal = true;
+
+		  bool boolBaseClassSupportsColumn = SupportsColumnCommon(intColumnNumber_in);
+		  switch (intColumnNumber_in)
+		  {
+		    default:
+		      {
+		        boolRetVal = boolBaseClassSupportsColumn;
+		      }
+		      break;
+
+			 // These columns are reported in addition to whatever the base class reports for every
+			 // other column.
+			 case (int)FieldOffset.User:
+
+			 case (int)FieldOffset.UserSid:
+
+			 case (int)FieldOffset.DeviceType:
+
+			 case (int)FieldOffset.DeviceName:
+
+			 case (int)FieldOffset.DeviceSerialNumber:
+
+			 case (int)FieldOffset.DeviceVendor:
+
+			 case (int)FieldOffset.Program:
+
+			 case (int)FieldOffset.SourcePath:
+
+			 case (int)FieldOffset.AdditionalProgramInfo:
+				  
+				  {
+					 boolRetVal = true; 
+				  }
+				break;
+		  }
+
+		  return boolRetVal;
+		}
+
+	}//public class secRMMEventSerialNumberAuthorizationFailedOnline : secRMMEventBaseClass
+}//namespace secRMMParsing

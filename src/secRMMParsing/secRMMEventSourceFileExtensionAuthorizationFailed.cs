@@ -1,0 +1,107 @@
+using System;
+
+namespace secRMMParsing
+{
+    /// <summary>
+    /// Parses a source file extension authorization failure: device 1, target 3, source 4, user 5,
+    /// program 6, authorized extensions 7.
+    /// </summary>
+    [Serializable()]
+    public class secRMMEventSourceFileExtensionAuthorizationFailed : secRMMEventBaseClass
+	{
+		private const int m_intLineForTargetFile = 3;
+		private const int m_intLineForSourceFile = 4;
+		private const int m_intLineForUser = 5;
+		private const int m_intLineForProgram = 6;
+		private const int m_intLineForAuthorizedSourceFileExtensionList = 7;
+
+		//changing these strings requires corresponding changes in secRMM.cpp for the sake of localization
+		public const string m_stringEventName = @"SOURCE FILE EXTENSION AUTHORIZATION";
+
+		public secRMMEventSourceFileExtensionAuthorizationFailed(long longInstanceId_in,
+			DateTime DateTimeGenerated_in,
+			string stringMachineName_in,
+			string stringMessage_in) : base(longInstanceId_in,
+                                            DateTimeGenerated_in,
+                                            stringMachineName_in,
+                                            stringMessage_in,
+                                            m_stringEventName)
+		{
+		}
+
+		//this function parses out the uncommon parts of the event message
+		override public void AddUnCommonData()
+		{
+			// All lines are indexed directly, so a message with fewer than eight lines throws
+			// here.
+			ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
+
+			ProcessDeviceData(m_ArrayOfMessageLines[1]);
+
+			ProcessFilesData(m_ArrayOfMessageLines[m_intLineForTargetFile],
+				m_ArrayOfMessageLines[m_intLineForSourceFile]);
+
+			ProcessProgramData(m_ArrayOfMessageLines[m_intLineForProgram]);
+
+			// The list of authorized source file extensions is shown in the message column.
+			ProcessMessageData(m_ArrayOfMessageLines[m_intLineForAuthorizedSourceFileExtensionList]);
+
+			ProcessPropertyAndConfigurationData("", "", "", "", "", "");
+
+			ProcessAdditionalInfoData("");
+		}
+
+		public override bool SupportsColumn(int intColumnNumber_in)
+		{
+		  bool boolRetVal = true;
+
+		  bool boolBaseClassSupportsColumn = SupportsColumnCommon(intColumnNumber_in);
+		  switch (intColumnNumber_in)
+		  {
+		    default:
+		      {
+		        boolRetVal = boolBaseClassSupportsColumn;
+		      }
+		      break;
+
+			 // These columns are reported in addition to whatever the base class reports.
+			 case (int)FieldOffset.User:
+
+			 case (int)FieldOffset.UserSid:
+
+			 case (int)FieldOffset.DeviceType:
+
+			 case (int)FieldOffset.DeviceName:
+
+			 case (int)FieldOffset.DeviceSerialNumber:
+
+			 case (int)FieldOffset.DeviceVendor:
+
+			 case (int)FieldOffset.Program:
+
+			 case (int)FieldOffset.SourcePath:
+
+			 case (int)FieldOffset.TargetPath:
+				  
+			 case (int)FieldOffset.Message:
+
+			 case (int)FieldOffset.SourceFileName:
+
+			 case (int)FieldOffset.TargetFileName:
+
+			 case (int)FieldOffset.SourceFileExtension:
+
+			 case (int)FieldOffset.TargetFileExtension:
+				  
+			 case (int)FieldOffset.AdditionalProgramInfo:
+
+				  {
+					 boolRetVal = true; 
+				  }
+				break;
+		  }
+
+		  return boolRetVal;
+		}
+	}//public class secRMMEventSourceFileExtensionAuthorizationFailed : secRMMEventBaseClass
+}//namespace secRMMParsing

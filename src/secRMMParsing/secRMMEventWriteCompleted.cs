@@ -1,0 +1,113 @@
+using System;
+
+namespace secRMMParsing
+{
+    /// <summary>
+    /// Parses a completed write: device 1, target 3, source 4, user 5, program 6, and additional
+    /// info 7 read through the base class helper.
+    /// </summary>
+    [Serializable()]
+    public class secRMMEventWriteCompleted : secRMMEventBaseClass
+	{
+		private const int m_intLineForTargetFile = 3;
+		private const int m_intLineForSourceFile = 4;
+		private const int m_intLineForUser = 5;
+		private const int m_intLineForProgram = 6;
+		private const int m_intLineForAdditionalEventInfo = 7;
+
+		//changing these strings requires corresponding changes in secRMM.cpp for the sake of localization
+		public const string m_stringEventName = @"WRITE COMPLETED";
+		private const string m_stringAdditionalEventInfoTag = @"Additional Event Info: ";
+
+		public secRMMEventWriteCompleted(long longInstanceId_in,
+			DateTime DateTimeGenerated_in,
+			string stringMachineName_in,
+			string stringMessage_in) : base(longInstanceId_in,
+                                            DateTimeGenerated_in,
+                                            stringMachineName_in,
+                                            stringMessage_in,
+                                            m_stringEventName)
+		{
+		}
+
+		//this function parses out the uncommon parts of the event message
+		override public void AddUnCommonData()
+		{
+			string stringAdditionalInfo = "";
+
+			// Lines up to 6 are indexed without a check, so the message needs at least seven
+			// lines.
+			ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
+
+			ProcessDeviceData(m_ArrayOfMessageLines[1]);
+
+			ProcessFilesData(m_ArrayOfMessageLines[m_intLineForTargetFile],
+				m_ArrayOfMessageLines[m_intLineForSourceFile]);
+
+			ProcessProgramData(m_ArrayOfMessageLines[m_intLineForProgram]);
+
+			ProcessMessageData("");
+
+			ProcessPropertyAndConfigurationData("", "", "", "", "", "");
+
+			// The base class helper is given the line index and the tag to strip.
+			stringAdditionalInfo = PreProcessAdditionalInfoData(m_intLineForAdditionalEventInfo, m_stringAdditionalEventInfoTag);
+			
+			ProcessAdditionalInfoData(stringAdditionalInfo);
+		}
+
+		public override bool SupportsColumn(int intColumnNumber_in)
+		{
+		  bool boolRetVal = true;
+
+		  bool boolBaseClassSupportsColumn = SupportsColumnCommon(intColumnNumber_in);
+		  switch (intColumnNumber_in)
+		  {
+		    default:
+		      {
+		        boolRetVal = boolBaseClassSupportsColumn;
+		      }
+		      break;
+
+			 // These columns are reported in addition to whatever the base class reports.
+			 case (int)FieldOffset.User:
+
+			 case (int)FieldOffset.UserSid:
+
+			 case (int)FieldOffset.DeviceType:
+
+			 case (int)FieldOffset.DeviceName:
+
+			 case (int)FieldOffset.DeviceSerialNumber:
+
+			 case (int)FieldOffset.DeviceVendor:
+
+			 case (int)FieldOffset.Program:
+
+			 case (int)FieldOffset.SourcePath:
+
+			 case (int)FieldOffset.TargetPath:
+
+			 case (int)FieldOffset.Message:
+
+			 case (int)FieldOffset.SourceFileName:
+
+			 case (int)FieldOffset.TargetFileName:
+
+			 case (int)FieldOffset.SourceFileExtension:
+
+			 case (int)FieldOffset.TargetFileExtension:
+				  
+			 case (int)FieldOffset.AdditionalProgramInfo:
+
+				  {
+					 boolRetVal = true; 
+				  }
+				break;
+		  }
+
+		  return boolRetVal;
+		}
+
+	}//public class secRMMEventWriteCompleted : secRMMEventBaseClass
+}//namespace secRMMParsing
