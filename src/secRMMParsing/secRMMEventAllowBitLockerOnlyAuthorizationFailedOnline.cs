@@ -88,11 +88,6 @@ namespace secRMMParsing
                 switch (eFieldOffset)
                 {
                     case FieldOffset.User:
-                    case FieldOffset.UserDomainName:
-                    case FieldOffset.UserId:
-                    case FieldOffset.UserAuthorizationCode:
-                    case FieldOffset.UserOwner:
-                    case FieldOffset.UserLocalOrDomain:
                     // No file or program columns are listed because AddUnCommonData fills them
                     // with empty strings.
                     case FieldOffset.AdditionalProgramInfo:

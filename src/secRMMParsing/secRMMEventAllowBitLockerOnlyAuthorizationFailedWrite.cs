@@ -79,24 +79,10 @@ namespace secRMMParsing
                 switch (eFieldOffset)
                 {
                     case FieldOffset.User:
-                    case FieldOffset.UserDomainName:
-                    case FieldOffset.UserId:
-                    case FieldOffset.UserAuthorizationCode:
-                    case FieldOffset.UserOwner:
-                    case FieldOffset.UserLocalOrDomain:
                     // The file and program columns are listed because AddUnCommonData fills them
                     // from message lines 3 to 6.
                     case FieldOffset.TargetFile:
-                    case FieldOffset.TargetFileName:
-                    case FieldOffset.TargetFileExtension:
-                    case FieldOffset.TargetFilePath:
-                    case FieldOffset.TargetFilePathWithoutFileName:
                     case FieldOffset.SourceFile:
-                    case FieldOffset.SourceFileName:
-                    case FieldOffset.SourceFileExtension:
-                    case FieldOffset.SourceFilePath:
-                    case FieldOffset.SourceFilePathWithoutFileName:
-                    case FieldOffset.Program:
                     case FieldOffset.ProgramName:
                     case FieldOffset.AdditionalProgramInfo:
                         boolReturn = true;

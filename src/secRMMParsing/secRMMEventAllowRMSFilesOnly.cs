@@ -75,22 +75,8 @@ namespace secRMMParsing
                 switch (eFieldOffset)
                 {
                     case FieldOffset.User:
-                    case FieldOffset.UserDomainName:
-                    case FieldOffset.UserId:
-                    case FieldOffset.UserAuthorizationCode:
-                    case FieldOffset.UserOwner:
-                    case FieldOffset.UserLocalOrDomain:
                     case FieldOffset.TargetFile:
-                    case FieldOffset.TargetFileName:
-                    case FieldOffset.TargetFileExtension:
-                    case FieldOffset.TargetFilePath:
-                    case FieldOffset.TargetFilePathWithoutFileName:
                     case FieldOffset.SourceFile:
-                    case FieldOffset.SourceFileName:
-                    case FieldOffset.SourceFileExtension:
-                    case FieldOffset.SourceFilePath:
-                    case FieldOffset.SourceFilePathWithoutFileName:
-                    case FieldOffset.Program:
                     case FieldOffset.ProgramName:
                     // AdditionalProgramInfo is reported as supported even though AddUnCommonData
                     // sets the extra-info field to an empty string.

@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics.Eventing;
-using System.Diagnostics.Eventing.Reader;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace secRMMParsing

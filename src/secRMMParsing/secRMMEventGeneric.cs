@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics.Eventing;
-using System.Diagnostics.Eventing.Reader;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace secRMMParsing
@@ -25,6 +23,21 @@ namespace secRMMParsing
             :
             base(longInstanceId_in, DateTimeGenerated_in, stringMachineName_in, stringMessage_in, m_stringEventName)
         {
+        }
+
+        /// <summary>
+        /// Nothing to parse: the row comes whole through Fill.
+        /// </summary>
+        public override void AddUnCommonData()
+        {
+        }
+
+        /// <summary>
+        /// An unknown event may carry any column.
+        /// </summary>
+        public override bool SupportsColumn(int intColumnNumber_in)
+        {
+            return true;
         }
 
 

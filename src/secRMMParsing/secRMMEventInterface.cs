@@ -3,7 +3,6 @@ using System.DirectoryServices.ActiveDirectory;
 using System.Xml.XPath;
 using System.Windows.Forms;
 using System.Net.Mail;
-using System.Management;
 using Microsoft.Win32;
 
 

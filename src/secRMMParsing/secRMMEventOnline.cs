@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.Eventing;
-using System.Diagnostics.Eventing.Reader;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Diagnostics;
 

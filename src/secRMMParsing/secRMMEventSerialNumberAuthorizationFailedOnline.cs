@@ -77,19 +77,19 @@ namespace secRMMParsing
 			 // other column.
 			 case (int)FieldOffset.User:
 
-			 case (int)FieldOffset.UserSid:
+			 case (int)FieldOffset.UserSID:
 
-			 case (int)FieldOffset.DeviceType:
+			 case (int)FieldOffset.Drive:
 
-			 case (int)FieldOffset.DeviceName:
+			 case (int)FieldOffset.DeviceDescription:
 
-			 case (int)FieldOffset.DeviceSerialNumber:
+			 case (int)FieldOffset.SerialNumber:
 
-			 case (int)FieldOffset.DeviceVendor:
+			 case (int)FieldOffset.Model:
 
-			 case (int)FieldOffset.Program:
+			 case (int)FieldOffset.ProgramName:
 
-			 case (int)FieldOffset.SourcePath:
+			 case (int)FieldOffset.SourceFile:
 
 			 case (int)FieldOffset.AdditionalProgramInfo:
 				  

@@ -181,9 +181,9 @@ namespace secRMMParsing
 			 // These columns are reported in addition to whatever the base class reports.
 			 case (int)FieldOffset.User:
 
-			 case (int)FieldOffset.UserSid:
+			 case (int)FieldOffset.UserSID:
 
-			 case (int)FieldOffset.ConfigurationAction:
+			 case (int)FieldOffset.PropertyAction:
 
 			 case (int)FieldOffset.PropertyName:
 				  
@@ -191,7 +191,7 @@ namespace secRMMParsing
 				  
 			 case (int)FieldOffset.PreviousPropertyValue:
 				  
-			 case (int)FieldOffset.PropertySetFor:
+			 case (int)FieldOffset.ConfigurationTarget:
 
 			 case (int)FieldOffset.PropertyOperationStatus:
 

@@ -67,31 +67,27 @@ namespace secRMMParsing
 			 // These columns are reported in addition to whatever the base class reports.
 			 case (int)FieldOffset.User:
 
-			 case (int)FieldOffset.UserSid:
+			 case (int)FieldOffset.UserSID:
 
-			 case (int)FieldOffset.DeviceType:
+			 case (int)FieldOffset.Drive:
 
-			 case (int)FieldOffset.DeviceName:
+			 case (int)FieldOffset.DeviceDescription:
 
-			 case (int)FieldOffset.DeviceSerialNumber:
+			 case (int)FieldOffset.SerialNumber:
 
-			 case (int)FieldOffset.DeviceVendor:
+			 case (int)FieldOffset.Model:
 
-			 case (int)FieldOffset.Program:
+			 case (int)FieldOffset.ProgramName:
 
-			 case (int)FieldOffset.SourcePath:
+			 case (int)FieldOffset.SourceFile:
 
-			 case (int)FieldOffset.TargetPath:
+			 case (int)FieldOffset.TargetFile:
 				  
 			 case (int)FieldOffset.Message:
 
-			 case (int)FieldOffset.SourceFileName:
 
-			 case (int)FieldOffset.TargetFileName:
 
-			 case (int)FieldOffset.SourceFileExtension:
 
-			 case (int)FieldOffset.TargetFileExtension:
 				  
 			 case (int)FieldOffset.AdditionalProgramInfo:
 

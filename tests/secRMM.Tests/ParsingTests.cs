@@ -1,0 +1,71 @@
+using System;
+using secRMMParsing;
+using Xunit;
+
+namespace secRMM.Tests
+{
+    public class ParsingTests
+    {
+        const string Device = "Drive: E:, Volume: STICK, Desc: USB Disk, SerialNumber: 1234ABCD, Model: Kingston, InternalID: USB1";
+        const string User = "User: CONTOSO\\bob, SID: S-1-5-21-7";
+
+        static string Lines(params string[] lines) { return string.Join("\r\n", lines); }
+
+        public static TheoryData<long, string, string> Families()
+        {
+            string write = Lines("Head", Device, "Status: ok", "Target File: E:\\a.txt", "Source File(s): C:\\a.txt, Size: 10, LastWriteTime: 01/02/2026", User, "Program: C:\\x.exe, PID: 42", "Additional Event Info: none");
+            string online = Lines("Head", Device, "Status: ok", User);
+            return new TheoryData<long, string, string>
+            {
+                { 300, "Scan finished", "EXTERNAL" },
+                { 400, online, "ONLINE" },
+                { 401, write, "WRITE STARTED" },
+                { 402, write, "WRITE COMPLETED" },
+                { 403, online, "OFFLINE" },
+                { 500, write, "USER AUTHORIZATION" },
+                { 501, write, "PROGRAM AUTHORIZATION" },
+                { 507, online, "SERIAL # AUTHORIZATION" },
+                { 512, online, "ALLOW BITLOCKER ONLY ACTIVE" },
+                { 514, Lines("Head", Device, "Status: blocked", User, "Program: C:\\x.exe, PID: 42"), "BLOCK PROGRAMS ON DEVICE ACTIVE" },
+                { 600, "Running in trial mode", "LICENSING" },
+                { 700, Lines("Head", User, "Action: changed", "Property name: AllowedUsers", "bob", "Previous property value: alice", "Status: ok", "Property set for: all", "Additional Event Info: none"), "Property change" },
+                { 701, Lines("Head", User, "Action: set", "Property name: SNMP", "Status: ok", "Additional Event Info: none"), "Configuration change" },
+                { 805, Lines("Head", "Copy approved", User, "Program: C:\\x.exe, PID: 42"), "SAFECOPY" },
+                { 900, Lines("Head", Device, "Status: ok", "Hash: ABC", User, "Additional Event Info: none"), "APP INSTALLED" },
+            };
+        }
+
+        [Theory]
+        [MemberData(nameof(Families))]
+        public void CreateEventRecord_gives_the_25_columns_of_each_family(long id, string message, string eventName)
+        {
+            secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(id, new DateTime(2026, 3, 4, 5, 6, 7), "PC1", message);
+
+            Assert.NotNull(record);
+            Assert.Equal(25, record.ListColumValues.Count);
+            Assert.Equal(eventName, record.ListColumValues[0]);
+            Assert.Equal("03/04/2026 05:06:07", record.ListColumValues[1]);
+            Assert.Equal("PC1", record.ListColumValues[2]);
+        }
+
+        [Fact]
+        public void CreateEventRecord_gives_null_for_an_unknown_id()
+        {
+            Assert.Null(secRMMEventBaseClass.CreateEventRecord(123, DateTime.Now, "PC1", "text"));
+        }
+            [Fact]
+        public void Output_renders_only_the_relevant_columns_of_the_family()
+        {
+            secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(805, new DateTime(2026, 3, 4, 5, 6, 7), "PC1",
+                Lines("Head", "Copy approved", User, "Program: C:\\x.exe, PID: 42"));
+
+            string all = record.Output("AllColumns", "csv");
+            string relevant = record.Output("OnlyRelevantColumns", "xml");
+
+            Assert.Contains("SAFECOPY", all);
+            Assert.Contains("CONTOSO", all);
+            Assert.Contains("Copy approved", relevant);
+            Assert.DoesNotContain("CONTOSO", relevant);
+        }
+    }
+}
