@@ -267,7 +267,8 @@ namespace secRMMAzureAuthentication
 
         public static string GetResourceLogAnalyticsURIV2()
         {
-            return m_stringResourceLogAnalyticsURIV2;
+            // The workbook's config (appSettings "AzureLogAnalyticsURI") may point the queries at another address.
+            return System.Configuration.ConfigurationManager.AppSettings["AzureLogAnalyticsURI"] ?? m_stringResourceLogAnalyticsURIV2;
         }
 
         public static string GetResourceVerifiableCredentialsURI()

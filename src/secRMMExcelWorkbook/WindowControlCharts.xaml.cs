@@ -21,6 +21,7 @@ using System.Threading;
 using Xceed.Wpf.Toolkit.Primitives;
 
 using Microsoft.Office.Interop.Excel;
+using Range = Microsoft.Office.Interop.Excel.Range; // Mono's mscorlib also has a System.Range
 using static System.Net.Mime.MediaTypeNames;
 
 namespace secRMMExcelWorkbook

@@ -1,5 +1,4 @@
 using System.Data.SqlTypes;
-using secRMMNamespaceConstants;
 using System.Collections;
 using System;
 using System.Diagnostics;
@@ -10,7 +9,6 @@ using System.Collections.Generic;
 using System.Management;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using Microsoft.Management.UI.internals;
 using Microsoft.Win32;
 using System.IO;
 using System.Security.Principal;
@@ -2208,7 +2206,7 @@ namespace secRMMExcelWorkbook
                         intExcelRow++;
                         bool boolSelected = worksheetUser.Cells[intExcelRow, intExcelColumn].Value;
                         intExcelRow++;
-                        XlChartType xlChartType = (XlChartType)worksheetUser.Cells[intExcelRow, intExcelColumn].Value;
+                        Excel.XlChartType xlChartType = (Excel.XlChartType)worksheetUser.Cells[intExcelRow, intExcelColumn].Value;
 
                         ObservableCollectionCharts_in.Add(new Chart(boolSelected, stringChartName, xlChartType));
                     }

@@ -1,0 +1,248 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ExcelHost;
+using Xunit;
+
+namespace secRMM.Tests
+{
+    // The Authorization jobs, through the host example's ribbon clicks. Dialogs are answered from another thread;
+    // each test works on a fresh copy of the WMI stand-in's property file.
+    public class AuthorizationTests : IDisposable
+    {
+        private readonly string m_stringPropertyFile = Path.GetTempFileName();
+        private readonly Host m_Host;
+        private Exception m_Exception;
+
+        public AuthorizationTests()
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "secRMMWMIProvider.properties"), m_stringPropertyFile, true);
+            Environment.SetEnvironmentVariable("SECRMM_WMI_PROPERTIES", m_stringPropertyFile);
+            m_Host = Host.Start(new string[0]);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("SECRMM_WMI_PROPERTIES", null);
+            File.Delete(m_stringPropertyFile);
+        }
+
+        // Runs the user's part on another thread while the click shows its dialogs.
+        private void Click(string stringControl, Action actionUser)
+        {
+            Thread thread = new Thread(() =>
+            {
+                try { actionUser(); }
+                catch (Exception exception)
+                {
+                    // Closes what is left open so the click returns and the failure shows.
+                    m_Exception = exception;
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => x.Visible).Reverse().ToArray()) { form.Invoke((Action)form.Close); }
+                }
+            }) { IsBackground = true };
+            thread.Start();
+            m_Host.Execute("click " + stringControl);
+            Assert.True(thread.Join(30000), "the user's part did not finish");
+            Assert.Null(m_Exception);
+        }
+
+        private static Form WaitForm(string stringType)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => (x.GetType().Name == stringType || x.Text == stringType) && x.Visible);
+                if (form != null) { Thread.Sleep(200); return form; }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException(stringType + " did not open; open: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(x => x.GetType().Name + " '" + x.Text + "'")));
+        }
+
+        private static void WaitClosed(Form form)
+        {
+            for (int i = 0; i < 200 && !form.IsDisposed && form.Visible; i++) { Thread.Sleep(100); }
+        }
+
+        private static T Find<T>(Form form, string stringName) where T : Control
+        {
+            return (T)form.Controls.Find(stringName, true)[0];
+        }
+
+        private static void Do(Form form, Action action) { form.Invoke(action); }
+
+        // Shows the message box's text and closes it.
+        private static string AnswerMessageBox()
+        {
+            Form form = WaitForm("MessageBoxForm");
+            string stringText = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            Do(form, () => form.Close());
+            return stringText;
+        }
+
+        // Clicks the grid row of the named setting; the editor it opens is answered by the caller.
+        private static void ClickRow(Form formAuthorization, string stringName)
+        {
+            formAuthorization.BeginInvoke((Action)(() =>
+            {
+                DataGridView grid = Find<DataGridView>(formAuthorization, "dataGridView1");
+                DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().First(x => (string)x.Cells[0].Value == stringName);
+                typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, row.Index) });
+            }));
+        }
+
+        private static string GridValue(Form formAuthorization, string stringName)
+        {
+            return (string)formAuthorization.Invoke((Func<string>)(() => (string)Find<DataGridView>(formAuthorization, "dataGridView1").Rows
+                .Cast<DataGridViewRow>().First(x => (string)x.Cells[0].Value == stringName).Cells[1].Value));
+        }
+
+        [Fact]
+        public void AuthorizationShowsThisComputersSettings()
+        {
+            string stringCDROM = null, stringFloppy = null;
+            bool boolDebug = true;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("secRMMAuthorizationForm");
+                stringCDROM = GridValue(form, "MonitorCDROMAndDVD");
+                stringFloppy = GridValue(form, "MonitorFloppyDrive");
+                boolDebug = (bool)form.Invoke((Func<bool>)(() => Find<DataGridView>(form, "dataGridView1").Rows.Cast<DataGridViewRow>().Any(x => (string)x.Cells[0].Value == "DebugSecRMM")));
+                Do(form, () => form.Close());
+            });
+            Assert.Equal("on", stringCDROM);
+            Assert.Equal("", stringFloppy);
+            Assert.False(boolDebug);
+        }
+
+        [Fact]
+        public void SwitchEditorSavesAndGridShowsIt()
+        {
+            string stringGrid = null;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("secRMMAuthorizationForm");
+                ClickRow(form, "MonitorFloppyDrive");
+                Form formEditor = WaitForm("FormForCheckBoxSecRMMProperties");
+                Do(formEditor, () => { Find<CheckBox>(formEditor, "checkBoxSecRMMPropertyValue").Checked = true; Find<Button>(formEditor, "buttonOK").PerformClick(); });
+                WaitClosed(formEditor);
+                stringGrid = GridValue(form, "MonitorFloppyDrive");
+                Do(form, () => form.Close());
+            });
+            Assert.Equal("on", stringGrid);
+            Assert.Contains("MonitorFloppyDrive~-1", File.ReadAllLines(m_stringPropertyFile));
+        }
+
+        [Fact]
+        public void ListEditorRefusesUnfilledTokenThenSavesPickedUser()
+        {
+            string stringRefused = null, stringGrid = null;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("secRMMAuthorizationForm");
+                ClickRow(form, "AllowedUsers");
+                Form formEditor = WaitForm("FormForTextBoxSecRMMProperties");
+                Do(formEditor, () => Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue").Text = "<AD:Group:?>");
+                formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonOK").PerformClick()));
+                stringRefused = AnswerMessageBox();
+                // The user picker adds a local account; the advanced editor drops the repeated entry.
+                Do(formEditor, () => Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue").Text = "");
+                formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonDialogHelper").PerformClick()));
+                Form formPicker = WaitForm("Select Users");
+                Do(formPicker, () => { ListBox list = Find<ListBox>(formPicker, "listBoxUsers"); list.SelectedItem = "root"; Find<Button>(formPicker, "buttonOK").PerformClick(); });
+                WaitClosed(formPicker);
+                Do(formEditor, () => Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue").Text += ";localhost\\root");
+                formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonAdvancedEditor").PerformClick()));
+                Form formAdvanced = WaitForm("FormForAdvancedEditor");
+                Do(formAdvanced, () => Find<Button>(formAdvanced, "buttonOK").PerformClick());
+                WaitClosed(formAdvanced);
+                Do(formEditor, () => Find<Button>(formEditor, "buttonOK").PerformClick());
+                WaitClosed(formEditor);
+                stringGrid = GridValue(form, "AllowedUsers");
+                Do(form, () => form.Close());
+            });
+            Assert.Equal("Please replace the '?' with a property name.", stringRefused);
+            Assert.Equal("localhost\\root", stringGrid);
+            Assert.Contains("AllowedUsers~localhost\\root", File.ReadAllLines(m_stringPropertyFile));
+        }
+
+        [Fact]
+        public void SnmpEditorSendsTestTrapAndSavesRecord()
+        {
+            string stringSent = null;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("secRMMAuthorizationForm");
+                ClickRow(form, "SNMP");
+                Form formSnmp = WaitForm("FormForSecRMMSNMP");
+                Do(formSnmp, () => { Find<CheckBox>(formSnmp, "checkBoxEnableSecRMMSNMP").Checked = true; Find<TextBox>(formSnmp, "textBoxTrapDestination").Text = "manager1"; });
+                formSnmp.BeginInvoke((Action)(() => Find<Button>(formSnmp, "buttonSendTestTrap").PerformClick()));
+                stringSent = AnswerMessageBox();
+                Do(formSnmp, () => Find<Button>(formSnmp, "buttonOK").PerformClick());
+                WaitClosed(formSnmp);
+                Do(form, () => form.Close());
+            });
+            Assert.Equal("Test trap sent to manager1", stringSent);
+            Assert.Contains(new EventLog("Application").Entries.Cast<EventLogEntry>(), x => x.Message.EndsWith(" sent to manager1"));
+            Assert.Contains("\tmanager1", File.ReadAllLines(m_stringPropertyFile));
+        }
+
+        [Fact]
+        public void VersionCannotBeModified()
+        {
+            string stringMessage = null;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("secRMMAuthorizationForm");
+                ClickRow(form, "Version");
+                stringMessage = AnswerMessageBox();
+                Do(form, () => form.Close());
+            });
+            Assert.Equal("Version cannot be modified.", stringMessage);
+        }
+
+        [Fact]
+        public void DeviceTrackerStartsFromInstallFolder()
+        {
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\MMC\SnapIns\FX:{4bbd4ebc-d808-4efc-b0a6-83c62e4ac931}")
+                .SetValue("ApplicationBase", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
+            string stringStarted = null;
+            int intPid = 0;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("secRMMAuthorizationForm");
+                form.BeginInvoke((Action)(() => ((ToolStripMenuItem)Find<MenuStrip>(form, "menuStrip1").Items.Find("deviceTrackerToolStripMenuItem", true)[0]).PerformClick()));
+                for (int i = 0; i < 100 && stringStarted == null; i++)
+                {
+                    Thread.Sleep(100);
+                    string stringProc = Directory.GetDirectories("/proc").FirstOrDefault(x => { try { return File.ReadAllText(x + "/cmdline").Contains("secRMMDeviceTracker.exe"); } catch { return false; } });
+                    if (stringProc != null) { stringStarted = File.ReadAllText(stringProc + "/cmdline"); intPid = int.Parse(Path.GetFileName(stringProc)); }
+                }
+                Do(form, () => form.Close());
+            });
+            Assert.NotNull(stringStarted);
+            Process.GetProcessById(intPid).Kill();
+        }
+
+        [Fact]
+        public void UnreachableComputerAsksForLoginAndCancelEnds()
+        {
+            Click("buttonDataSourceAdvanced", () =>
+            {
+                Form form = WaitForm("secRMMDataSourceComputerForm");
+                Do(form, () => { Find<RadioButton>(form, "radioButtonRemoteComputer").Checked = true; Find<TextBox>(form, "textBoxRemoteComputer").Text = "otherpc"; Find<Button>(form, "buttonOK").PerformClick(); });
+            });
+            string stringLoginText = null;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("Login");
+                stringLoginText = (string)form.Invoke((Func<string>)(() => string.Join(" ", form.Controls.Cast<Control>().Select(x => x.Text))));
+                Do(form, () => Find<Button>(form, "buttonCancel").PerformClick());
+            });
+            Assert.Contains("The RPC server is unavailable", stringLoginText);
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), x => x.GetType().Name == "secRMMAuthorizationForm");
+        }
+    }
+}
