@@ -6,4 +6,4 @@ dotnet build secRMM.slnx -nologo -v quiet
 export MONO_IOMAP=all
 export MONO_EVENTLOG_TYPE="local:$(mktemp -d)"
 xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-  tests/secRMM.Tests/bin/Debug/net48/secRMM.Tests.dll -parallel none
+  tests/secRMM.Tests/bin/Debug/net48/secRMM.Tests.dll -parallel none -noshadow

@@ -150,7 +150,7 @@ namespace CryptographyDll
                         //The path of the "main" application would be the path of the ClickOnce install when the
                         //application was installed using ClickOnce, which isn't the path of the secRMM install.
                         //The path of the secRMM install is obtained from the registry instead.
-                        Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+                        Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine;
                         Microsoft.Win32.RegistryKey registrySubKey = registryKey.OpenSubKey(stringKeyName);
                         stringFullPath = (string)registrySubKey.GetValue(stringValueName);
 					}

@@ -71,8 +71,8 @@ namespace secRMMExcelWorkbook
                     string stringRegistryWindowsSecRMMMMCPath = @"SOFTWARE\Microsoft\MMC\SnapIns\FX:{4bbd4ebc-d808-4efc-b0a6-83c62e4ac931}";
                     string stringRegistryWindowsSecRMMMMCValueName = @"ApplicationBase";
 
-                    // An empty machine name opens the local hive rather than a remote one.
-                    Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+                    // The local hive (Mono has no remote registry; an empty machine name meant this one).
+                    Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine;
                     Microsoft.Win32.RegistryKey key2 = key1.OpenSubKey(stringRegistryWindowsSecRMMMMCPath);
                     stringAssemblyPath = (string)key2.GetValue(stringRegistryWindowsSecRMMMMCValueName);
                 }

@@ -337,7 +337,7 @@ namespace secRMMExcelWorkbook
 
                             for (int l_intRowDataUnwrap = 0; l_intRowDataUnwrap < l_AstringrowData.Length; l_intRowDataUnwrap++)
                             {
-                                l_AstringrowData[l_intRowDataUnwrap] = l_AstringrowData[l_intRowDataUnwrap].Replace("\"", "");
+                                l_AstringrowData[l_intRowDataUnwrap] = l_AstringrowData[l_intRowDataUnwrap].Replace("\"", "").Replace("\\\\", "\\");
                             }
 
                             l_stringRowsData.TenantId = l_AstringrowData[l_introwDatacount++];

@@ -54,7 +54,7 @@ namespace secRMMExcelWorkbook
             EventRecord eventRecord = e.EventRecord;
 
             // Skip records written when the user cancels the splash screen.
-            if ((eventRecord == null) || (eventRecord.Id == (int)secRMMParsing.secRMMEventIdMap.SECRMM_EVENT_ID_CANCEL_REQUEST))
+            if (eventRecord.Id == (int)secRMMParsing.secRMMEventIdMap.SECRMM_EVENT_ID_CANCEL_REQUEST)
             {
                 return;
             }

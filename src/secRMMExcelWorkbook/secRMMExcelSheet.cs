@@ -1866,8 +1866,7 @@ namespace secRMMExcelWorkbook
                 string stringSecRMMSnapInsRegistryKeyName = @"SOFTWARE\Microsoft\MMC\SnapIns\FX:{4bbd4ebc-d808-4efc-b0a6-83c62e4ac931}";
                 string stringSecRMMSnapInsRegistryValueName = @"ApplicationBase";
                 Microsoft.Win32.RegistryKey oRegistryKeyLocalMachine =
-                                    Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(
-                                        Microsoft.Win32.RegistryHive.LocalMachine, "");
+                                    Microsoft.Win32.Registry.LocalMachine;
 
                 Microsoft.Win32.RegistryKey oRegistryKeySecRMMSnapIns =
                                     oRegistryKeyLocalMachine.OpenSubKey(stringSecRMMSnapInsRegistryKeyName);

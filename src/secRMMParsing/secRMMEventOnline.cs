@@ -127,7 +127,7 @@ namespace secRMMParsing
                     }
 
                     //remove this prefix
-                    additionalInfoValue.Replace(stringFoundPrefixesArray[i], "");
+                    additionalInfoValue = additionalInfoValue.Replace(stringFoundPrefixesArray[i], "");
 
                     additionaInfoDictionary.Add(stringFoundPrefixesArray[i], additionalInfoValue);
                 }
@@ -179,7 +179,7 @@ namespace secRMMParsing
                             }
                         }
                         // Intune data is comma-delimited. Each non-empty token goes on its own
-                        // line, and the marker text stays in the first token.
+                        // line.
                         string[] stringToken = kvp.Value.Split(new char[] { ',' });
                         foreach (string stringToSet in stringToken)
                         {

@@ -26,18 +26,17 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         public WqlQueryProcessor QueryProcessor { get { return m_QueryProcessor; } }
 
         /// <summary>Connects as the current user; only this machine can be reached.</summary>
-        public bool Connect(string stringServer_in)
+        public void Connect(string stringServer_in)
         {
             if (!IsThisMachine(stringServer_in))
             {
                 throw new SmsException("The SMS Provider on " + stringServer_in + " cannot be reached.");
             }
             m_QueryProcessor = new WqlQueryProcessor(ReadDataFile());
-            return true;
         }
 
         /// <summary>Connects with a user and password, which must match the data file's.</summary>
-        public bool Connect(string stringServer_in, string stringUserName_in, string stringPassword_in)
+        public void Connect(string stringServer_in, string stringUserName_in, string stringPassword_in)
         {
             if (!IsThisMachine(stringServer_in))
             {
@@ -49,7 +48,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                 throw new UnauthorizedAccessException("Access is denied for " + stringUserName_in + ".");
             }
             m_QueryProcessor = new WqlQueryProcessor(stringLines);
-            return true;
         }
 
         private static bool IsThisMachine(string stringServer_in)

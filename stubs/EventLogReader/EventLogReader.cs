@@ -11,7 +11,8 @@
 //        <event id> TAB <UTC time, yyyy-MM-ddTHH:mm:ss.fffZ> TAB <machine name> TAB <message>
 //    In the message a backslash is written "\\", a newline "\n", a carriage return "\r", a tab "\t".
 //    Empty lines and lines starting with '#' are skipped. The agent stand-in (secRMMAgent export) writes such files.
-//  - EventLogWatcher polls the store (twice a second) since Mono's store raises no cross-process notification.
+//  - EventLogWatcher polls the store twice a second (Mono's own EntryWritten was not used: an EventLog left
+//    raising events crashed Mono's finalizer in a try).
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -24,11 +25,10 @@ namespace System.Diagnostics.Eventing.Reader
 {
     public enum PathType { LogName = 1, FilePath = 2 }
 
-    public enum SessionAuthentication { Default = 0, Negotiate = 1, Kerberos = 2, Ntlm = 3 }
+    public enum SessionAuthentication { Default = 0, Negotiate = 1 }
 
     public class EventLogException : Exception
     {
-        public EventLogException() { }
         public EventLogException(string message) : base(message) { }
     }
 
@@ -37,7 +37,7 @@ namespace System.Diagnostics.Eventing.Reader
         public EventLogNotFoundException(string message) : base(message) { }
     }
 
-    public class EventLogSession : IDisposable
+    public class EventLogSession
     {
         internal readonly string m_stringComputer;
 
@@ -55,8 +55,6 @@ namespace System.Diagnostics.Eventing.Reader
                 return;
             throw new EventLogException("The RPC server is unavailable.");
         }
-
-        public void Dispose() { }
     }
 
     public class EventLogQuery
@@ -150,7 +148,7 @@ namespace System.Diagnostics.Eventing.Reader
         public object Value { get; private set; }
     }
 
-    public class EventRecord : IDisposable
+    public class EventRecord
     {
         private readonly string m_stringMessage;
 
@@ -168,10 +166,9 @@ namespace System.Diagnostics.Eventing.Reader
         public string MachineName { get; private set; }
         public IList<EventProperty> Properties { get; private set; }
         public string FormatDescription() { return m_stringMessage; }
-        public void Dispose() { }
     }
 
-    public class EventLogReader : IDisposable
+    public class EventLogReader
     {
         private readonly List<EventRecord> m_ListRecords;
         private int m_intNext;
@@ -188,11 +185,9 @@ namespace System.Diagnostics.Eventing.Reader
         {
             return m_intNext < m_ListRecords.Count ? m_ListRecords[m_intNext++] : null;
         }
-
-        public void Dispose() { }
     }
 
-    public class EventLogConfiguration : IDisposable
+    public class EventLogConfiguration
     {
         public EventLogConfiguration(string logName, EventLogSession session)
         {
@@ -203,15 +198,12 @@ namespace System.Diagnostics.Eventing.Reader
 
         // Every log of Mono's store is a classic (EventLog API) log.
         public bool IsClassicLog { get { return true; } }
-
-        public void Dispose() { }
     }
 
     public sealed class EventRecordWrittenEventArgs : EventArgs
     {
         internal EventRecordWrittenEventArgs(EventRecord record) { EventRecord = record; }
         public EventRecord EventRecord { get; private set; }
-        public Exception EventException { get; internal set; }
     }
 
     // Reports events written to the query's log after Enabled is set (a LogName query only, as on Windows).
@@ -253,28 +245,28 @@ namespace System.Diagnostics.Eventing.Reader
                 return;
             try
             {
-                if (EventLogQuery.CountLog(m_EventLogQuery.m_stringPath) <= m_intSeen)
+                int intCount = EventLogQuery.CountLog(m_EventLogQuery.m_stringPath);
+                if (intCount < m_intSeen)
+                    m_intSeen = 0;   // the log was cleared
+                if (intCount <= m_intSeen)
                     return;
                 List<EventRecord> list = EventLogQuery.ReadLog(m_EventLogQuery.m_stringPath, m_intSeen);
                 m_intSeen += list.Count;
                 foreach (EventRecord record in list)
-                    Raise(new EventRecordWrittenEventArgs(record));
+                {
+                    EventHandler<EventRecordWrittenEventArgs> handler = EventRecordWritten;
+                    if (handler != null && m_Timer != null)
+                        handler(this, new EventRecordWrittenEventArgs(record));
+                }
             }
-            catch (Exception exception)
+            catch (Exception)
             {
-                Raise(new EventRecordWrittenEventArgs(null) { EventException = exception });
+                // The store could not be read now; the next poll tries again.
             }
             finally
             {
                 Monitor.Exit(this);
             }
-        }
-
-        private void Raise(EventRecordWrittenEventArgs e)
-        {
-            EventHandler<EventRecordWrittenEventArgs> handler = EventRecordWritten;
-            if (handler != null && m_Timer != null)
-                handler(this, e);
         }
 
         public void Dispose() { Enabled = false; }

@@ -15,6 +15,7 @@ namespace ExcelHost
     public class Host
     {
         public const string WorkbookFileName = "secRMMExcelWorkbook.xlsx";
+        public const string InstallKeyName = @"SOFTWARE\Microsoft\MMC\SnapIns\FX:{4bbd4ebc-d808-4efc-b0a6-83c62e4ac931}";
         public const string StartClassName = "secRMMExcelWorkbook.ThisWorkbook, secRMMExcelWorkbook";
 
         /// <summary>Excel's own command-line arguments.</summary>
@@ -27,6 +28,10 @@ namespace ExcelHost
         public static Host Start(string[] excelArgs, int hwnd = 0)
         {
             ExcelArgs = excelArgs ?? new string[0];
+            // The install folder that the management console's setup records (its programs and native library
+            // are here, beside the workbook).
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(InstallKeyName))
+                key.SetValue("ApplicationBase", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
             Host host = new Host();
             host.Application = new Excel.Application { Hwnd = hwnd, CommandLineArgs = ExcelArgs };
             Excel.Workbook workbook = host.Application.Workbooks.Add(Path.Combine(Directory.GetCurrentDirectory(), WorkbookFileName));

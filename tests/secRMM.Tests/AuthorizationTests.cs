@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using ExcelHost;
 using Xunit;
+using static secRMM.Tests.TestSupport;
 
 namespace secRMM.Tests
 {
@@ -37,11 +38,13 @@ namespace secRMM.Tests
             Thread thread = new Thread(() =>
             {
                 try { actionUser(); }
-                catch (Exception exception)
+                catch (Exception exception) { m_Exception = exception; }
+                // Closes what is left open (e.g. an unexpected message box) so the click returns.
+                Thread.Sleep(300);
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => x.Visible).Reverse().ToArray())
                 {
-                    // Closes what is left open so the click returns and the failure shows.
-                    m_Exception = exception;
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => x.Visible).Reverse().ToArray()) { form.Invoke((Action)form.Close); }
+                    m_Exception = m_Exception ?? new Exception(form.GetType().Name + " '" + form.Text + "' was left open");
+                    form.Invoke((Action)form.Close);
                 }
             }) { IsBackground = true };
             thread.Start();
@@ -50,20 +53,11 @@ namespace secRMM.Tests
             Assert.Null(m_Exception);
         }
 
-        private static Form WaitForm(string stringType)
-        {
-            for (int i = 0; i < 200; i++)
-            {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => (x.GetType().Name == stringType || x.Text == stringType) && x.Visible);
-                if (form != null) { Thread.Sleep(200); return form; }
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException(stringType + " did not open; open: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(x => x.GetType().Name + " '" + x.Text + "'")));
-        }
-
         private static void WaitClosed(Form form)
         {
             for (int i = 0; i < 200 && !form.IsDisposed && form.Visible; i++) { Thread.Sleep(100); }
+            // Lets the caller of ShowDialog go on first.
+            Thread.Sleep(500);
         }
 
         private static T Find<T>(Form form, string stringName) where T : Control
@@ -72,15 +66,6 @@ namespace secRMM.Tests
         }
 
         private static void Do(Form form, Action action) { form.Invoke(action); }
-
-        // Shows the message box's text and closes it.
-        private static string AnswerMessageBox()
-        {
-            Form form = WaitForm("MessageBoxForm");
-            string stringText = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-            Do(form, () => form.Close());
-            return stringText;
-        }
 
         // Clicks the grid row of the named setting; the editor it opens is answered by the caller.
         private static void ClickRow(Form formAuthorization, string stringName)
@@ -147,6 +132,14 @@ namespace secRMM.Tests
                 Do(formEditor, () => Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue").Text = "<AD:Group:?>");
                 formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonOK").PerformClick()));
                 stringRefused = AnswerMessageBox();
+                // Mono closes a modal form whose DialogResult was set by its OK button even though the click handler
+                // sets it back to None; the refused value is not saved either way, and the user opens the editor again.
+                Thread.Sleep(500);
+                if (formEditor.IsDisposed || !formEditor.Visible)
+                {
+                    ClickRow(form, "AllowedUsers");
+                    formEditor = WaitForm("FormForTextBoxSecRMMProperties");
+                }
                 // The user picker adds a local account; the advanced editor drops the repeated entry.
                 Do(formEditor, () => Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue").Text = "");
                 formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonDialogHelper").PerformClick()));
@@ -178,6 +171,7 @@ namespace secRMM.Tests
                 ClickRow(form, "SNMP");
                 Form formSnmp = WaitForm("FormForSecRMMSNMP");
                 Do(formSnmp, () => { Find<CheckBox>(formSnmp, "checkBoxEnableSecRMMSNMP").Checked = true; Find<TextBox>(formSnmp, "textBoxTrapDestination").Text = "manager1"; });
+                Do(formSnmp, () => Find<Button>(formSnmp, "buttonApply").PerformClick());
                 formSnmp.BeginInvoke((Action)(() => Find<Button>(formSnmp, "buttonSendTestTrap").PerformClick()));
                 stringSent = AnswerMessageBox();
                 Do(formSnmp, () => Find<Button>(formSnmp, "buttonOK").PerformClick());
@@ -206,8 +200,6 @@ namespace secRMM.Tests
         [Fact]
         public void DeviceTrackerStartsFromInstallFolder()
         {
-            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\MMC\SnapIns\FX:{4bbd4ebc-d808-4efc-b0a6-83c62e4ac931}")
-                .SetValue("ApplicationBase", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
             string stringStarted = null;
             int intPid = 0;
             Click("buttonAuthorization", () =>

@@ -67,5 +67,13 @@ namespace secRMM.Tests
             Assert.Contains("Copy approved", relevant);
             Assert.DoesNotContain("CONTOSO", relevant);
         }
+        [Fact]
+        public void Online_additional_info_loses_its_label()
+        {
+            secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(400, DateTime.Now, "PC1",
+                Lines("Head", Device, "Status: ok", User, "Additional CD/DVD Info: DVD-RW"));
+
+            Assert.Equal("DVD-RW", record.ListColumValues[24].Trim());
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Management;
 using System.Net;
 using System.Reflection;
 using System.Threading;
@@ -27,8 +28,8 @@ namespace secRMM.Tests
             Environment.SetEnvironmentVariable("SECRMM_WMI_PROPERTIES", m_stringPropertyFile);
             File.WriteAllLines(m_stringDataFile, new[] {
                 "user=CONTOSO\\sccm", "password=Pa55 word",
-                "11|400|secRMM|2026-03-04 05:06:07|PC1|Device online. |" + Device + "| User: CONTOSO\\bob, SID: S-1-5-21-7",
-                "12|403|secRMM|2026-03-05 05:06:07|PC2|Device offline. |" + Device + "| User: CONTOSO\\eve, SID: S-1-5-21-8",
+                "11|400|secRMM|2026-03-04 05:06:07|PC1|Device online. |" + Device + "| Status: ok| User: CONTOSO\\bob, SID: S-1-5-21-7",
+                "12|403|secRMM|2026-03-05 05:06:07|PC2|Device offline. |" + Device + "| Status: ok| User: CONTOSO\\eve, SID: S-1-5-21-8",
                 "13|400|Other|2026-03-05 05:06:07|PC3|Device online. |" + Device });
             Environment.SetEnvironmentVariable("CONFIGMGR_DATA", m_stringDataFile);
             m_Host = Host.Start(new string[0]);
@@ -43,11 +44,15 @@ namespace secRMM.Tests
             File.Delete(m_stringDataFile);
         }
 
-        // The agent setting: site server, user and the password encrypted by the agent's library, one a line.
-        private void SetConnection(string stringServer, string stringPassword)
+        // The agent setting, through the WMI provider's SetProperty: site server, user and the password encrypted by the
+        // agent's library, one a line.
+        private static void SetConnection(string stringServer, string stringPassword)
         {
-            string stringValue = stringServer + "\n\tCONTOSO\\sccm\n\t" + new CryptographyDllWrapper().Encrypt(stringPassword);
-            File.WriteAllText(m_stringPropertyFile, File.ReadAllText(m_stringPropertyFile).Replace("SCCMConnection~", "SCCMConnection~" + stringValue));
+            ManagementClass managementClass = new ManagementClass(new ManagementScope("\\\\.\\root\\CIMV2\\secRMM", new ConnectionOptions()), new ManagementPath("secRMMWMIProvider"), new ObjectGetOptions());
+            ManagementBaseObject managementBaseObjectinputParams = managementClass.GetMethodParameters("SetProperty");
+            managementBaseObjectinputParams["strPropertyName"] = "SCCMConnection";
+            managementBaseObjectinputParams["strPropertyValue"] = stringServer == null ? "" : stringServer + "\nCONTOSO\\sccm\n" + new CryptographyDllWrapper().Encrypt(stringPassword);
+            managementClass.InvokeMethod("SetProperty", managementBaseObjectinputParams, null);
         }
 
         // Clicks while another thread plays the user: fills the filter form with the range and closes any message box,
@@ -87,13 +92,19 @@ namespace secRMM.Tests
             return stringMessageBox;
         }
 
+        // The sheet's rows below its title and header.
+        private string[] Rows()
+        {
+            return m_Host.Execute("show").Split('\n').Skip(2).ToArray();
+        }
+
         [Fact]
         public void GetExistingDataMakesOneRowPerStatusMessage()
         {
             SetConnection("localhost", "Pa55 word");
             Assert.Null(Click("buttonGetExistingData"));
-            string[] stringRows = m_Host.Execute("show").Split('\n').Skip(2).ToArray();
-            Assert.True(2 == stringRows.Length, m_Host.Execute("show"));
+            string[] stringRows = Rows();
+            Assert.Equal(2, stringRows.Length);
             Assert.Contains(stringRows, x => x.Contains("ONLINE") && x.Contains("PC1") && x.Contains("CONTOSO\\bob") && x.Contains("1234ABCD"));
             Assert.Contains(stringRows, x => x.Contains("OFFLINE") && x.Contains("PC2") && x.Contains("CONTOSO\\eve"));
         }
@@ -103,7 +114,7 @@ namespace secRMM.Tests
         {
             SetConnection(Dns.GetHostName(), "Pa55 word");
             Assert.Null(Click("buttonGetExistingDataFiltered", new DateTime(2026, 3, 5, 0, 0, 0, DateTimeKind.Utc).ToLocalTime(), new DateTime(2026, 3, 6, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()));
-            string[] stringRows = m_Host.Execute("show").Split('\n').Skip(2).ToArray();
+            string[] stringRows = Rows();
             Assert.Single(stringRows);
             Assert.Contains("OFFLINE", stringRows[0]);
             Assert.Contains("PC2", stringRows[0]);
@@ -112,13 +123,13 @@ namespace secRMM.Tests
         [Fact]
         public void WrongOrMissingConnectionEndsInTheMessageBox()
         {
+            SetConnection(null, null);
             Assert.Null(Click("buttonGetExistingData"));
             SetConnection("sccm.invalid", "Pa55 word");
             Assert.Equal("Failed to Connect SCCM. Error: The SMS Provider on sccm.invalid cannot be reached.", Click("buttonGetExistingData"));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "secRMMWMIProvider.properties"), m_stringPropertyFile, true);
             SetConnection("localhost", "wrong");
             Assert.StartsWith("Failed to authenticate to SCCM. Error:", Click("buttonGetExistingData"));
-            Assert.Equal(1, m_Host.Execute("show").Split('\n').Length);
+            Assert.Empty(Rows());
         }
 
         [Fact]

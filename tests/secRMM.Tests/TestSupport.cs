@@ -37,11 +37,20 @@ namespace secRMM.Tests
             for (DateTime until = DateTime.Now.AddSeconds(30); DateTime.Now < until; Thread.Sleep(100))
             {
                 Form form = null;
-                try { form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f)); } catch (InvalidOperationException) { }
+                try { form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.IsHandleCreated && match(f)); } catch (InvalidOperationException) { }
                 if (form != null)
+                {
+                    Thread.Sleep(200);
                     return form;
+                }
             }
             throw new TimeoutException("no dialog opened");
+        }
+
+        // The form of that type or caption.
+        public static Form WaitForm(string typeOrText)
+        {
+            return WaitForm(f => f.GetType().Name == typeOrText || f.Text == typeOrText);
         }
 
         // Runs the program's part here while the user's part answers its dialogs on another thread.
