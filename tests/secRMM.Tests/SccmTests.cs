@@ -17,7 +17,6 @@ namespace secRMM.Tests
     // data file; dialogs and message boxes are answered from another thread.
     public class SccmTests : IDisposable
     {
-        private const string Device = "Drive: E:, Volume: STICK, Desc: USB Disk, SerialNumber: 1234ABCD, Model: Kingston, InternalID: USB1";
         private readonly string m_stringPropertyFile = Path.GetTempFileName();
         private readonly string m_stringDataFile = Path.GetTempFileName();
         private readonly Host m_Host;
@@ -28,8 +27,8 @@ namespace secRMM.Tests
             Environment.SetEnvironmentVariable("SECRMM_WMI_PROPERTIES", m_stringPropertyFile);
             File.WriteAllLines(m_stringDataFile, new[] {
                 "user=CONTOSO\\sccm", "password=Pa55 word",
-                "11|400|secRMM|2026-03-04 05:06:07|PC1|Device online. |" + Device + "| Status: ok| User: CONTOSO\\bob, SID: S-1-5-21-7",
-                "12|403|secRMM|2026-03-05 05:06:07|PC2|Device offline. |" + Device + "| Status: ok| User: CONTOSO\\eve, SID: S-1-5-21-8",
+                "11|400|secRMM|2026-03-04 05:06:07|PC1|Device online. |" + TestSupport.Device + "| Status: ok| User: CONTOSO\\bob, SID: S-1-5-21-7",
+                "12|403|secRMM|2026-03-05 05:06:07|PC2|Device offline. |" + TestSupport.Device + "| Status: ok| User: CONTOSO\\eve, SID: S-1-5-21-8",
                 "13|400|Other|2026-03-05 05:06:07|PC3|Device online. |" + Device });
             Environment.SetEnvironmentVariable("CONFIGMGR_DATA", m_stringDataFile);
             m_Host = Host.Start(new string[0]);

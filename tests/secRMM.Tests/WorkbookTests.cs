@@ -111,7 +111,7 @@ namespace secRMM.Tests
         }
 
         [Fact]
-        public void About_names_the_workbook_and_Help_opens_the_guide()
+        public void About_names_the_workbook()
         {
             string about = null;
             Answering(() => m_Host.Execute("click buttonAbout"), () => about = AnswerMessageBox());
