@@ -29,7 +29,7 @@ namespace secRMM.Tests
                 "user=CONTOSO\\sccm", "password=Pa55 word",
                 "11|400|secRMM|2026-03-04 05:06:07|PC1|Device online. |" + TestSupport.Device + "| Status: ok| User: CONTOSO\\bob, SID: S-1-5-21-7",
                 "12|403|secRMM|2026-03-05 05:06:07|PC2|Device offline. |" + TestSupport.Device + "| Status: ok| User: CONTOSO\\eve, SID: S-1-5-21-8",
-                "13|400|Other|2026-03-05 05:06:07|PC3|Device online. |" + Device });
+                "13|400|Other|2026-03-05 05:06:07|PC3|Device online. |" + TestSupport.Device });
             Environment.SetEnvironmentVariable("CONFIGMGR_DATA", m_stringDataFile);
             m_Host = Host.Start(new string[0]);
             m_Host.Execute("click checkBoxSCCM");
