@@ -9,6 +9,7 @@ using ExcelHost;
 using secRMMExcelWorkbook;
 using Excel = Microsoft.Office.Interop.Excel;
 using Xunit;
+using static secRMM.Tests.TestSupport;
 
 namespace secRMM.Tests
 {
@@ -33,22 +34,7 @@ namespace secRMM.Tests
         public void Chart_with_an_empty_sheet_asks_for_data_first()
         {
             string stringText = null;
-            Thread thread = new Thread(() =>
-            {
-                for (DateTime until = DateTime.Now.AddSeconds(30); stringText == null && DateTime.Now < until; Thread.Sleep(100))
-                {
-                    Form form = null;
-                    try { form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "MessageBoxForm" && x.Visible); } catch (InvalidOperationException) { }
-                    if (form != null)
-                    {
-                        stringText = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                        form.Invoke(new Action(form.Close));
-                    }
-                }
-            }) { IsBackground = true };
-            thread.Start();
-            m_Host.Execute("click buttonChart");
-            Assert.True(thread.Join(30000), "no message box");
+            Answering(() => m_Host.Execute("click buttonChart"), () => stringText = AnswerMessageBox());
             Assert.Equal("Please get some secRMM data first.\n", stringText);
         }
 

@@ -14,7 +14,6 @@ namespace secRMM.Tests
     /// </summary>
     public class DashboardTests
     {
-        const string Device = "Drive: E:, Volume: STICK, Desc: USB Disk, SerialNumber: 1234ABCD, Model: Kingston, InternalID: USB1";
 
         static Process Run(string exe, string arguments, BlockingCollection<string> lines)
         {
@@ -37,10 +36,9 @@ namespace secRMM.Tests
         [Fact]
         public void Chart_workbook_shows_the_advised_events_and_closes_with_the_conversation()
         {
-            string marker = "dde" + Guid.NewGuid().ToString("N").Substring(0, 6), user = "User: CONTOSO\\" + marker + ", SID: S-1-5-21-7";
-            if (!EventLog.SourceExists("secRMM")) EventLog.CreateEventSource("secRMM", "secRMM");
-            EventLog.WriteEntry("secRMM", string.Join("\r\n", "Head", Device, "Status: ok", user), EventLogEntryType.Information, 400);
-            EventLog.WriteEntry("secRMM", string.Join("\r\n", "Head", Device, "Status: ok", user), EventLogEntryType.Information, 403);
+            string marker = "dde" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            TestSupport.WriteEvent(400, marker);
+            TestSupport.WriteEvent(403, marker);
 
             BlockingCollection<string> dashboardLines = new BlockingCollection<string>(), hostLines = new BlockingCollection<string>();
             Process dashboard = Run("Dashboard.exe", "\"Write Completed\"", dashboardLines);
