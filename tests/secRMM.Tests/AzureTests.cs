@@ -59,7 +59,7 @@ namespace secRMM.Tests
         // The visible data rows' texts, in sheet order (not the title and header rows).
         private string[] Rows()
         {
-            return m_Host.Execute("show").Split('\n').Skip(2).Where(x => x.Contains(" | ")).ToArray();
+            return TestSupport.Rows(m_Host);
         }
 
         private static DateTime Utc(int intDay, int intHour, int intMinute)

@@ -27,7 +27,7 @@ namespace secRMM.Tests
         // The visible data rows' texts (below the header row), in sheet order.
         private string[] Rows()
         {
-            return m_Host.Execute("show").Split('\n').Skip(2).Where(x => x.Contains(" | ")).ToArray();
+            return TestSupport.Rows(m_Host);
         }
 
         private bool WaitForRows(int intCount, int intMilliseconds)

@@ -94,7 +94,7 @@ namespace secRMM.Tests
         // The sheet's rows below its title and header.
         private string[] Rows()
         {
-            return m_Host.Execute("show").Split('\n').Skip(2).ToArray();
+            return TestSupport.Rows(m_Host);
         }
 
         [Fact]

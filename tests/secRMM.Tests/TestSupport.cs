@@ -31,6 +31,12 @@ namespace secRMM.Tests
                     eventLog.Clear();
         }
 
+        // The visible data rows that the host shows (below the title and header rows), in sheet order.
+        public static string[] Rows(ExcelHost.Host host)
+        {
+            return host.Execute("show").Split('\n').Skip(2).Where(x => x.Contains(" | ")).Select(x => x.TrimEnd('\r')).ToArray();
+        }
+
         // The visible open form that matches, within 30 s.
         public static Form WaitForm(Func<Form, bool> match)
         {

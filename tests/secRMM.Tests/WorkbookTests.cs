@@ -22,7 +22,7 @@ namespace secRMM.Tests
 
         string[] Shown() { return m_Host.Execute("show").Split('\n').Select(l => l.TrimEnd('\r')).ToArray(); }
 
-        string[] DataRows() { return Shown().Skip(2).ToArray(); }
+        string[] DataRows() { return Rows(m_Host); }
 
         [Fact]
         public void Start_sets_up_the_sheet_and_the_ribbon()
