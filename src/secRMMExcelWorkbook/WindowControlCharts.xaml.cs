@@ -337,9 +337,9 @@ namespace secRMMExcelWorkbook
                     DateTime dateTimeCellValue = range.Cells[intExcelRow].Value;
                     if (dateTimeCellValue >= m_DateTimeStart)
                     {
-                        // The stored row is 3 plus the 1-based index of the first cell at or after
-                        // the start time. For example, index 1 gives row 4.
-                        m_intExcelRowContainingStartDate = Int32.Parse(stringRow) + intExcelRow;
+                        // The stored row is 3 plus the 1-based index, less 1, of the first cell at or
+                        // after the start time. For example, index 1 gives row 3.
+                        m_intExcelRowContainingStartDate = Int32.Parse(stringRow) + intExcelRow - 1;
                         break;
                     }
                 }
@@ -351,7 +351,7 @@ namespace secRMMExcelWorkbook
                     DateTime dateTimeCellValue = range.Cells[intExcelRow].Value;
                     if (dateTimeCellValue <= m_DateTimeEnd)
                     {
-                        m_intExcelRowContainingEndDate = Int32.Parse(stringRow) + intExcelRow;
+                        m_intExcelRowContainingEndDate = Int32.Parse(stringRow) + intExcelRow - 1;
                         break;
                     }
                 }

@@ -338,9 +338,9 @@ namespace secRMMExcelWorkbook
             int intExcelRangeCellCount = 0;
             foreach (Excel.Range excelRangeCell in excelRangeEventColumn.Cells)
             {
-                // The counter is bumped before the comparison. Cells 1 to intCurrentRow are
-                // skipped, so the first cell tested is row intCurrentRow + 1.
-                if (intExcelRangeCellCount++ < intCurrentRow)
+                // The counter is bumped before the comparison. Cells 1 to intCurrentRow - 1 are
+                // skipped, so the first cell tested is row intCurrentRow.
+                if (++intExcelRangeCellCount < intCurrentRow)
                     continue;
 
                 string stringExcelRangeCellValue = Convert.ToString(excelRangeCell.get_Value(Type.Missing));
@@ -951,8 +951,8 @@ namespace secRMMExcelWorkbook
                             
                             AutoFitColumns();
                             // Filter this
-                            Globals.Ribbons.secRMMRibbon.ProcessFilterRequest();
                             SetAdvancedFilter();
+                            Globals.Ribbons.secRMMRibbon.ProcessFilterRequest();
 
                             break;
 
@@ -1788,7 +1788,7 @@ namespace secRMMExcelWorkbook
             {
                 if (m_secRMMCore.stringChartName != null)
                 {
-                    string stringDdeTitle = ReformatDdeTitle(stringDdeTitle_in);
+                    string stringDdeTitle = ReformatDdeTitle(stringDdeTitle_in ?? m_stringDdeTitle);
                     m_stringWorkSheetTitle =
                             "Connected to Removable Media Dashboard, " +
                             stringDdeTitle;
@@ -1854,8 +1854,8 @@ namespace secRMMExcelWorkbook
         }
 
         /// <summary>
-        /// This returns null if the key or value is missing or on any other failure. An empty
-        /// machine name opens the local machine's registry hive.
+        /// This returns null if the key or value is missing or on any other failure. The key is
+        /// read from the local machine's registry hive.
         /// </summary>
         public static string GetSecRMMBaseInstallationDirectory()
         {

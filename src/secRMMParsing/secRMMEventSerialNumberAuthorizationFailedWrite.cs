@@ -84,10 +84,6 @@ namespace secRMMParsing
 			 case (int)FieldOffset.TargetFile:
 				  
 			 case (int)FieldOffset.Message:
-
-
-
-
 				  
 			 case (int)FieldOffset.AdditionalProgramInfo:
 

@@ -85,10 +85,6 @@ namespace secRMMParsing
 			 case (int)FieldOffset.TargetFile:
 				  
 			 case (int)FieldOffset.Message:
-
-
-
-
 				  
 			 case (int)FieldOffset.AdditionalProgramInfo:
 

@@ -89,10 +89,6 @@ namespace secRMMParsing
 			 case (int)FieldOffset.TargetFile:
 
 			 case (int)FieldOffset.Message:
-
-
-
-
 				  
 			 case (int)FieldOffset.AdditionalProgramInfo:
 

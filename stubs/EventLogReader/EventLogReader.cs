@@ -11,8 +11,7 @@
 //        <event id> TAB <UTC time, yyyy-MM-ddTHH:mm:ss.fffZ> TAB <machine name> TAB <message>
 //    In the message a backslash is written "\\", a newline "\n", a carriage return "\r", a tab "\t".
 //    Empty lines and lines starting with '#' are skipped. The agent stand-in (secRMMAgent export) writes such files.
-//  - EventLogWatcher polls the store twice a second (Mono's own EntryWritten was not used: an EventLog left
-//    raising events crashed Mono's finalizer in a try).
+//  - EventLogWatcher polls the store twice a second.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;

@@ -12,8 +12,10 @@ namespace secRMM.Tests
     /// processes, as the dashboard starts Excel with its chart name, window title and pid on the
     /// command line (the workbook reads them from its process's command line).
     /// </summary>
-    public class DashboardTests
+    public class DashboardTests : IDisposable
     {
+        readonly BlockingCollection<string> m_DashboardLines = new BlockingCollection<string>(), m_HostLines = new BlockingCollection<string>();
+        Process m_Dashboard, m_Host;
 
         static Process Run(string exe, string arguments, BlockingCollection<string> lines)
         {
@@ -33,6 +35,31 @@ namespace secRMM.Tests
             throw new TimeoutException("no line starting with " + start);
         }
 
+        // The dashboard serves the chart, then starts the workbook, which connects and asks to be advised.
+        void Start()
+        {
+            m_Dashboard = Run("Dashboard.exe", "\"Write Completed\"", m_DashboardLines);
+            string pid = WaitFor(m_DashboardLines, "pid ").Split(' ')[1];
+            m_Host = Run("ExcelHost.exe", "\"Write Completed\" \"Removable Media Dashboard - Write Completed\" " + pid, m_HostLines);
+            WaitFor(m_DashboardLines, "advise " + pid + "Write Completed");
+            WaitFor(m_HostLines, "ready");
+        }
+
+        // What the host answers to one command.
+        string Execute(string command)
+        {
+            m_Host.StandardInput.WriteLine(command);
+            string output = "";
+            for (string line = WaitFor(m_HostLines, ""); line != "ok"; line = WaitFor(m_HostLines, "")) output += line + "\n";
+            return output;
+        }
+
+        public void Dispose()
+        {
+            foreach (Process process in new[] { m_Host, m_Dashboard })
+                if (process != null && !process.HasExited) process.Kill();
+        }
+
         [Fact]
         public void Chart_workbook_shows_the_advised_events_and_closes_with_the_conversation()
         {
@@ -40,38 +67,32 @@ namespace secRMM.Tests
             TestSupport.WriteEvent(400, marker);
             TestSupport.WriteEvent(403, marker);
 
-            BlockingCollection<string> dashboardLines = new BlockingCollection<string>(), hostLines = new BlockingCollection<string>();
-            Process dashboard = Run("Dashboard.exe", "\"Write Completed\"", dashboardLines);
-            Process host = null;
-            try
-            {
-                string pid = WaitFor(dashboardLines, "pid ").Split(' ')[1];
-                host = Run("ExcelHost.exe", "\"Write Completed\" \"Removable Media Dashboard - Write Completed\" " + pid, hostLines);
-                WaitFor(dashboardLines, "advise " + pid + "Write Completed");
-                dashboard.StandardInput.WriteLine("send");
-                WaitFor(dashboardLines, "sent ");
+            Start();
+            m_Dashboard.StandardInput.WriteLine("send");
+            WaitFor(m_DashboardLines, "sent ");
 
-                string shown = "";
-                for (int i = 0; i < 100 && shown.Split('\n').Count(l => l.Contains(marker)) < 2; i++)
-                {
-                    System.Threading.Thread.Sleep(200);
-                    host.StandardInput.WriteLine("show");
-                    shown = "";
-                    for (string line = WaitFor(hostLines, ""); line != "ok"; line = WaitFor(hostLines, "")) shown += line + "\n";
-                }
-                Assert.Contains("sheet", shown);
-                Assert.Contains("Write Completed:Removable Media Dashboard - Write Completed", shown);
-                Assert.Contains(shown.Split('\n'), l => l.Contains(" [rgbGreen] ONLINE |") && l.Contains(marker));
-                Assert.Contains(shown.Split('\n'), l => l.Contains(" [rgbBlue] OFFLINE |") && l.Contains(marker));
-
-                dashboard.StandardInput.WriteLine("quit");
-                Assert.True(host.WaitForExit(20000), "the host did not end with the conversation: " + string.Join("/", hostLines) + " " + string.Join("/", dashboardLines));
-            }
-            finally
+            string shown = "";
+            for (int i = 0; i < 100 && shown.Split('\n').Count(l => l.Contains(marker)) < 2; i++)
             {
-                if (host != null && !host.HasExited) host.Kill();
-                if (!dashboard.HasExited) dashboard.Kill();
+                System.Threading.Thread.Sleep(200);
+                shown = Execute("show");
             }
+            Assert.Contains("sheet", shown);
+            Assert.Contains("Write Completed:Removable Media Dashboard - Write Completed", shown);
+            Assert.Contains(shown.Split('\n'), l => l.Contains(" [rgbGreen] ONLINE |") && l.Contains(marker));
+            Assert.Contains(shown.Split('\n'), l => l.Contains(" [rgbBlue] OFFLINE |") && l.Contains(marker));
+
+            m_Dashboard.StandardInput.WriteLine("quit");
+            Assert.True(m_Host.WaitForExit(20000), "the host did not end with the conversation: " + string.Join("/", m_HostLines) + " " + string.Join("/", m_DashboardLines));
+        }
+
+        [Fact]
+        public void A_data_source_click_keeps_the_dashboard_title()
+        {
+            Start();
+
+            Assert.Equal("checkBoxSCCM checked True\n", Execute("click checkBoxSCCM"));
+            Assert.StartsWith("sheet secRMM: Connected to Removable Media Dashboard, Chart: Write Completed: Write Completed\n", Execute("show"));
         }
     }
 }

@@ -1,43 +1,44 @@
 using System;
 using secRMMParsing;
 using Xunit;
+using static secRMM.Tests.TestSupport;
+using FieldOffset = secRMMParsing.secRMMEventBaseClass.FieldOffset;
 
 namespace secRMM.Tests
 {
     public class ParsingTests
     {
-        const string Device = "Drive: E:, Volume: STICK, Desc: USB Disk, SerialNumber: 1234ABCD, Model: Kingston, InternalID: USB1";
         const string User = "User: CONTOSO\\bob, SID: S-1-5-21-7";
 
         static string Lines(params string[] lines) { return string.Join("\r\n", lines); }
 
-        public static TheoryData<long, string, string> Families()
+        public static TheoryData<long, string, string, FieldOffset, string> Families()
         {
             string write = Lines("Head", Device, "Status: ok", "Target File: E:\\a.txt", "Source File(s): C:\\a.txt, Size: 10, LastWriteTime: 01/02/2026", User, "Program: C:\\x.exe, PID: 42", "Additional Event Info: none");
             string online = Lines("Head", Device, "Status: ok", User);
-            return new TheoryData<long, string, string>
+            return new TheoryData<long, string, string, FieldOffset, string>
             {
-                { 300, "Scan finished", "EXTERNAL" },
-                { 400, online, "ONLINE" },
-                { 401, write, "WRITE STARTED" },
-                { 402, write, "WRITE COMPLETED" },
-                { 403, online, "OFFLINE" },
-                { 500, write, "USER AUTHORIZATION" },
-                { 501, write, "PROGRAM AUTHORIZATION" },
-                { 507, online, "SERIAL # AUTHORIZATION" },
-                { 512, online, "ALLOW BITLOCKER ONLY ACTIVE" },
-                { 514, Lines("Head", Device, "Status: blocked", User, "Program: C:\\x.exe, PID: 42"), "BLOCK PROGRAMS ON DEVICE ACTIVE" },
-                { 600, "Running in trial mode", "LICENSING" },
-                { 700, Lines("Head", User, "Action: changed", "Property name: AllowedUsers", "bob", "Previous property value: alice", "Status: ok", "Property set for: all", "Additional Event Info: none"), "Property change" },
-                { 701, Lines("Head", User, "Action: set", "Property name: SNMP", "Status: ok", "Additional Event Info: none"), "Configuration change" },
-                { 805, Lines("Head", "Copy approved", User, "Program: C:\\x.exe, PID: 42"), "SAFECOPY" },
-                { 900, Lines("Head", Device, "Status: ok", "Hash: ABC", User, "Additional Event Info: none"), "APP INSTALLED" },
+                { 300, "Scan finished", "EXTERNAL", FieldOffset.Message, "Scan finished" },
+                { 400, online, "ONLINE", FieldOffset.User, "CONTOSO\\bob" },
+                { 401, write, "WRITE STARTED", FieldOffset.User, "CONTOSO\\bob" },
+                { 402, write, "WRITE COMPLETED", FieldOffset.User, "CONTOSO\\bob" },
+                { 403, online, "OFFLINE", FieldOffset.User, "CONTOSO\\bob" },
+                { 500, write, "USER AUTHORIZATION", FieldOffset.User, "CONTOSO\\bob" },
+                { 501, write, "PROGRAM AUTHORIZATION", FieldOffset.User, "CONTOSO\\bob" },
+                { 507, online, "SERIAL # AUTHORIZATION", FieldOffset.User, "CONTOSO\\bob" },
+                { 512, online, "ALLOW BITLOCKER ONLY ACTIVE", FieldOffset.User, "CONTOSO\\bob" },
+                { 514, Lines("Head", Device, "Status: blocked", User, "Program: C:\\x.exe, PID: 42"), "BLOCK PROGRAMS ON DEVICE ACTIVE", FieldOffset.User, "CONTOSO\\bob" },
+                { 600, "Running in trial mode", "LICENSING", FieldOffset.Message, "Running in trial mode" },
+                { 700, Lines("Head", User, "Action: secRMM Property changed", "Property name: AllowedUsers", "New property value: bob", "Previous property value: alice", "Property set for: all", "Status: ok", "Additional Event Info: none"), "Property change", FieldOffset.User, "CONTOSO\\bob" },
+                { 701, Lines("Head", User, "Action: secRMM Configuration set", "Configuration name: SNMP", "Status: ok", "Additional Event Info: none"), "Configuration change", FieldOffset.User, "CONTOSO\\bob" },
+                { 805, Lines("Head", "Copy approved", User, "Program: C:\\x.exe, PID: 42"), "SAFECOPY", FieldOffset.User, "CONTOSO\\bob" },
+                { 900, Lines("Head", Device, "Status: ok", "Hash: ABC", User, "Additional Event Info: none"), "APP INSTALLED", FieldOffset.User, "CONTOSO\\bob" },
             };
         }
 
         [Theory]
         [MemberData(nameof(Families))]
-        public void CreateEventRecord_gives_the_25_columns_of_each_family(long id, string message, string eventName)
+        public void CreateEventRecord_gives_the_25_columns_of_each_family(long id, string message, string eventName, FieldOffset column, string value)
         {
             secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(id, new DateTime(2026, 3, 4, 5, 6, 7), "PC1", message);
 
@@ -46,6 +47,7 @@ namespace secRMM.Tests
             Assert.Equal(eventName, record.ListColumValues[0]);
             Assert.Equal("03/04/2026 05:06:07", record.ListColumValues[1]);
             Assert.Equal("PC1", record.ListColumValues[2]);
+            Assert.Equal(value, record.ListColumValues[(int)column - 1].Trim());
         }
 
         [Fact]
@@ -53,7 +55,8 @@ namespace secRMM.Tests
         {
             Assert.Null(secRMMEventBaseClass.CreateEventRecord(123, DateTime.Now, "PC1", "text"));
         }
-            [Fact]
+
+        [Fact]
         public void Output_renders_only_the_relevant_columns_of_the_family()
         {
             secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(805, new DateTime(2026, 3, 4, 5, 6, 7), "PC1",
@@ -67,6 +70,7 @@ namespace secRMM.Tests
             Assert.Contains("Copy approved", relevant);
             Assert.DoesNotContain("CONTOSO", relevant);
         }
+
         [Fact]
         public void Online_additional_info_loses_its_label()
         {

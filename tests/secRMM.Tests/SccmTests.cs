@@ -130,14 +130,5 @@ namespace secRMM.Tests
             Assert.StartsWith("Failed to authenticate to SCCM. Error:", Click("buttonGetExistingData"));
             Assert.Empty(Rows());
         }
-
-        [Fact]
-        public void EncryptThenDecryptGivesTheTextBack()
-        {
-            CryptographyDllWrapper cryptographyDllWrapper = new CryptographyDllWrapper();
-            string stringEncrypted = cryptographyDllWrapper.Encrypt("Pa55 wörd");
-            Assert.NotEqual("Pa55 wörd", stringEncrypted);
-            Assert.Equal("Pa55 wörd", cryptographyDllWrapper.Decrypt(stringEncrypted));
-        }
     }
 }

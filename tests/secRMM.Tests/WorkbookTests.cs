@@ -111,6 +111,18 @@ namespace secRMM.Tests
         }
 
         [Fact]
+        public void Get_existing_data_keeps_the_ticked_filter()
+        {
+            ClearLog();
+            WriteEvent(400, "keepfilter");
+            WriteEvent(402, "keepfilter");
+
+            m_Host.Execute("click checkBoxFilterWrites");
+            m_Host.Execute("click buttonGetExistingData");
+            Assert.Contains("] WRITE COMPLETED |", Assert.Single(DataRows()));
+        }
+
+        [Fact]
         public void About_names_the_workbook()
         {
             string about = null;
