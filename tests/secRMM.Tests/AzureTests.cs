@@ -56,12 +56,6 @@ namespace secRMM.Tests
             }));
         }
 
-        // The visible data rows' texts, in sheet order (not the title and header rows).
-        private string[] Rows()
-        {
-            return TestSupport.Rows(m_Host);
-        }
-
         private static DateTime Utc(int intDay, int intHour, int intMinute)
         {
             return new DateTime(2024, 3, intDay, intHour, intMinute, 0, DateTimeKind.Utc).ToLocalTime();
@@ -72,7 +66,7 @@ namespace secRMM.Tests
         {
             Click("checkBoxAzureLog", () => AnswerDialog("secret-1", Utc(4, 9, 0), Utc(6, 11, 30), "buttonOK"));
             Assert.Contains(": Connected to Azure Log", m_Host.Execute("show").Split('\n')[0]);
-            string[] astringRows = Rows();
+            string[] astringRows = Rows(m_Host);
             Assert.Equal(3, astringRows.Length);
             Assert.Contains("WRITE COMPLETED", astringRows[0]);
             Assert.Contains("PC-SALES-07", astringRows[0]);
@@ -84,13 +78,13 @@ namespace secRMM.Tests
         public void GetExistingDataWhileConnectedReadsAgainThroughDialog()
         {
             Click("checkBoxAzureLog", () => AnswerDialog("secret-1", Utc(4, 0, 0), Utc(4, 23, 0), "buttonOK"));
-            Assert.Equal(2, Rows().Length);
+            Assert.Equal(2, Rows(m_Host).Length);
             Click("buttonGetExistingData", () =>
             {
                 AnswerDialog("secret-1", Utc(1, 0, 0), Utc(9, 0, 0), "buttonOK");
                 AnswerMessageBox(DialogResult.Yes);   // clear the worksheet first
             });
-            string[] astringRows = Rows();
+            string[] astringRows = Rows(m_Host);
             Assert.Equal(5, astringRows.Length);
             Assert.Contains("WRITE STARTED", astringRows[4]);
         }
@@ -99,7 +93,7 @@ namespace secRMM.Tests
         public void CancelChangesNothingAndFailuresEndInMessageBox()
         {
             Click("checkBoxAzureLog", () => AnswerDialog("secret-1", Utc(1, 0, 0), Utc(9, 0, 0), "buttonCancel"));
-            Assert.Empty(Rows());
+            Assert.Empty(Rows(m_Host));
             Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), x => x.GetType().Name == "MessageBoxForm");
 
             string stringRefused = null, stringUnreachable = null;
@@ -124,7 +118,7 @@ namespace secRMM.Tests
             }
             Assert.Contains("Canceling attempt to contact service", stringRefused);
             Assert.Contains("refused", stringUnreachable);
-            Assert.Empty(Rows());
+            Assert.Empty(Rows(m_Host));
         }
     }
 }

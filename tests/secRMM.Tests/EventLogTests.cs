@@ -24,17 +24,11 @@ namespace secRMM.Tests
             m_Host.ShutDown();
         }
 
-        // The visible data rows' texts (below the header row), in sheet order.
-        private string[] Rows()
-        {
-            return TestSupport.Rows(m_Host);
-        }
-
         private bool WaitForRows(int intCount, int intMilliseconds)
         {
-            for (int i = 0; i < intMilliseconds / 100 && Rows().Length < intCount; i++)
+            for (int i = 0; i < intMilliseconds / 100 && TestSupport.Rows(m_Host).Length < intCount; i++)
                 Thread.Sleep(100);
-            return Rows().Length >= intCount;
+            return TestSupport.Rows(m_Host).Length >= intCount;
         }
 
         [Fact]
@@ -53,7 +47,7 @@ namespace secRMM.Tests
             sheet.GetType().GetMethod("SetTitle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sheet, new object[] { null, null, null, null, SortedListFiles, null });
             m_Host.Execute("click buttonGetExistingData");
 
-            string[] astringRows = Rows();
+            string[] astringRows = TestSupport.Rows(m_Host);
             Assert.Equal(2, astringRows.Length);
             Assert.Contains("ONLINE", astringRows[0]);
             Assert.Contains("PC-A", astringRows[0]);
@@ -68,12 +62,12 @@ namespace secRMM.Tests
             m_Host.Execute("click checkBoxReceiveNewEvents");
             TestSupport.WriteEvent(400, "bob");
             Assert.True(WaitForRows(1, 10000), "the new event did not appear");
-            Assert.Contains("ONLINE", Rows()[0]);
+            Assert.Contains("ONLINE", TestSupport.Rows(m_Host)[0]);
 
             m_Host.Execute("click buttonFreeze");
             TestSupport.WriteEvent(402, "bob");
             Thread.Sleep(2000);
-            Assert.Single(Rows());
+            Assert.Single(TestSupport.Rows(m_Host));
         }
     }
 }

@@ -91,18 +91,12 @@ namespace secRMM.Tests
             return stringMessageBox;
         }
 
-        // The sheet's rows below its title and header.
-        private string[] Rows()
-        {
-            return TestSupport.Rows(m_Host);
-        }
-
         [Fact]
         public void GetExistingDataMakesOneRowPerStatusMessage()
         {
             SetConnection("localhost", "Pa55 word");
             Assert.Null(Click("buttonGetExistingData"));
-            string[] stringRows = Rows();
+            string[] stringRows = TestSupport.Rows(m_Host);
             Assert.Equal(2, stringRows.Length);
             Assert.Contains(stringRows, x => x.Contains("ONLINE") && x.Contains("PC1") && x.Contains("CONTOSO\\bob") && x.Contains("1234ABCD"));
             Assert.Contains(stringRows, x => x.Contains("OFFLINE") && x.Contains("PC2") && x.Contains("CONTOSO\\eve"));
@@ -113,7 +107,7 @@ namespace secRMM.Tests
         {
             SetConnection(Dns.GetHostName(), "Pa55 word");
             Assert.Null(Click("buttonGetExistingDataFiltered", new DateTime(2026, 3, 5, 0, 0, 0, DateTimeKind.Utc).ToLocalTime(), new DateTime(2026, 3, 6, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()));
-            string[] stringRows = Rows();
+            string[] stringRows = TestSupport.Rows(m_Host);
             Assert.Single(stringRows);
             Assert.Contains("OFFLINE", stringRows[0]);
             Assert.Contains("PC2", stringRows[0]);
@@ -128,7 +122,7 @@ namespace secRMM.Tests
             Assert.Equal("Failed to Connect SCCM. Error: The SMS Provider on sccm.invalid cannot be reached.", Click("buttonGetExistingData"));
             SetConnection("localhost", "wrong");
             Assert.StartsWith("Failed to authenticate to SCCM. Error:", Click("buttonGetExistingData"));
-            Assert.Empty(Rows());
+            Assert.Empty(TestSupport.Rows(m_Host));
         }
     }
 }

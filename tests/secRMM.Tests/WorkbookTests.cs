@@ -22,8 +22,6 @@ namespace secRMM.Tests
 
         string[] Shown() { return m_Host.Execute("show").Split('\n').Select(l => l.TrimEnd('\r')).ToArray(); }
 
-        string[] DataRows() { return Rows(m_Host); }
-
         [Fact]
         public void Start_sets_up_the_sheet_and_the_ribbon()
         {
@@ -63,7 +61,7 @@ namespace secRMM.Tests
             WriteEvent(501, "getdata");
 
             m_Host.Execute("click buttonGetExistingData");
-            string[] rows = DataRows();
+            string[] rows = Rows(m_Host);
             Assert.Equal(2, rows.Length);
             Assert.StartsWith("3 [rgbGreen] ONLINE |", rows[0]);
             Assert.StartsWith("4 [rgbRed] PROGRAM AUTHORIZATION |", rows[1]);
@@ -72,16 +70,16 @@ namespace secRMM.Tests
             string question = null;
             Answering(() => m_Host.Execute("click buttonGetExistingData"), () => question = AnswerMessageBox(DialogResult.No));
             Assert.StartsWith("Would you like to clear the worksheet first?", question);
-            Assert.Equal(4, DataRows().Length);
+            Assert.Equal(4, Rows(m_Host).Length);
 
             Answering(() => m_Host.Execute("click buttonGetExistingData"), () => AnswerMessageBox(DialogResult.Yes));
-            Assert.Equal(2, DataRows().Length);
+            Assert.Equal(2, Rows(m_Host).Length);
 
             Answering(() => m_Host.Execute("click buttonGetExistingData"), () => AnswerMessageBox(DialogResult.Cancel));
-            Assert.Equal(2, DataRows().Length);
+            Assert.Equal(2, Rows(m_Host).Length);
 
             m_Host.Execute("click buttonClearWorksheet");
-            Assert.Empty(DataRows());
+            Assert.Empty(Rows(m_Host));
         }
 
         [Fact]
@@ -94,11 +92,11 @@ namespace secRMM.Tests
             m_Host.Execute("click buttonGetExistingData");
 
             m_Host.Execute("click checkBoxFilterOnlineOffline");
-            Assert.Equal(new[] { "ONLINE" }, DataRows().Select(r => r.Split('|')[0].Substring(r.IndexOf(']') + 2).Trim()));
+            Assert.Equal(new[] { "ONLINE" }, Rows(m_Host).Select(r => r.Split('|')[0].Substring(r.IndexOf(']') + 2).Trim()));
             Assert.False(Control<RibbonCheckBox>("checkBoxFilterAll").Checked);
 
             m_Host.Execute("click checkBoxFilterAuthorizationFailures");
-            Assert.Equal(2, DataRows().Length);
+            Assert.Equal(2, Rows(m_Host).Length);
 
             m_Host.Execute("click checkBoxFilterDetailLevelSimple");
             Assert.DoesNotContain("User SID", Shown()[1]);
@@ -106,7 +104,7 @@ namespace secRMM.Tests
 
             m_Host.Execute("click checkBoxFilterAll");
             m_Host.Execute("click checkBoxFilterDetailLevelDetailed");
-            Assert.Equal(3, DataRows().Length);
+            Assert.Equal(3, Rows(m_Host).Length);
             Assert.Contains("User SID", Shown()[1]);
         }
 
@@ -119,7 +117,7 @@ namespace secRMM.Tests
 
             m_Host.Execute("click checkBoxFilterWrites");
             m_Host.Execute("click buttonGetExistingData");
-            Assert.Contains("] WRITE COMPLETED |", Assert.Single(DataRows()));
+            Assert.Contains("] WRITE COMPLETED |", Assert.Single(Rows(m_Host)));
         }
 
         [Fact]
