@@ -18,7 +18,7 @@ namespace CryptographyDll
 		private static string m_stringReleaseUnManagedMemoryFunctionName = "CryptographyDllReleaseUnManagedMemory";
 		/// <summary>
 		/// Set once a load attempt finishes without an exception, even if no library was found, so
-		/// later calls do not retry.
+		/// later calls do not retry until Dispose.
 		/// </summary>
 		private bool m_boolDllIsLoaded = false;
 
@@ -72,23 +72,30 @@ namespace CryptographyDll
 				// invoking the Unmanaged Function [CryptographyDllEncrypt], exported from
 				// the UnManagedDLL wrapper...
 				//
+				IntPtr	IntPtrArgsData = IntPtr.Zero;
+				IntPtr IntPtrURLEncodedEncryptedData = IntPtr.Zero;
 				try
 				{
 					// The text is passed as UTF-16 with its length in characters; the result is
 					// read back as an ANSI string.
-					IntPtr	IntPtrArgsData = Marshal.StringToHGlobalUni(stringToEncrypt_in);
-					IntPtr IntPtrURLEncodedEncryptedData;
+					IntPtrArgsData = Marshal.StringToHGlobalUni(stringToEncrypt_in);
 					IntPtrURLEncodedEncryptedData = m_pCryptographyDllEncrypt(IntPtrArgsData, stringToEncrypt_in.Length);
 					stringAnsiEncryptedData = Marshal.PtrToStringAnsi(IntPtrURLEncodedEncryptedData);
 					ByteArray = Encoding.UTF8.GetBytes(stringAnsiEncryptedData);
-					// Both buffers are freed only after the result is copied; the native buffer
-					// goes back through the library's own release function rather than Marshal.
-					Marshal.FreeHGlobal(IntPtrArgsData);
-				    m_pCryptographyDllReleaseUnManagedMemory(IntPtrURLEncodedEncryptedData);
 				}
 
 				catch(Exception)
 				{
+				}
+
+				finally
+				{
+					// Both buffers are freed after the result is copied, or after a step that failed; the native
+					// buffer goes back through the library's own release function rather than Marshal.
+					Marshal.FreeHGlobal(IntPtrArgsData);
+					if(IntPtrURLEncodedEncryptedData != IntPtr.Zero){
+						m_pCryptographyDllReleaseUnManagedMemory(IntPtrURLEncodedEncryptedData);
+					}
 				}
 			}
 			return stringAnsiEncryptedData;
@@ -112,20 +119,26 @@ namespace CryptographyDll
 				// invoking the Unmanaged Function [CryptographyDllDecrypt], exported from
 				// the UnManagedDLL wrapper...
 				//
+				IntPtr	IntPtrEncryptedData = IntPtr.Zero;
+				IntPtr IntPtrURLEncodedUnEncryptedData = IntPtr.Zero;
 				try
 				{
-					IntPtr	IntPtrEncryptedData = Marshal.StringToHGlobalUni(stringToDecrypt_in);
-					IntPtr IntPtrURLEncodedUnEncryptedData;
+					IntPtrEncryptedData = Marshal.StringToHGlobalUni(stringToDecrypt_in);
 					IntPtrURLEncodedUnEncryptedData = m_pCryptographyDllDecrypt(IntPtrEncryptedData, stringToDecrypt_in.Length);
 					stringEncryptedData = Marshal.PtrToStringUni(IntPtrURLEncodedUnEncryptedData);
-					Marshal.FreeHGlobal(IntPtrEncryptedData);
-				    m_pCryptographyDllReleaseUnManagedMemory(IntPtrURLEncodedUnEncryptedData);
-      
 				}
 
 				catch(Exception ex)
 				{
 				    string stringExceptionMessage = ex.Message;
+				}
+
+				finally
+				{
+					Marshal.FreeHGlobal(IntPtrEncryptedData);
+					if(IntPtrURLEncodedUnEncryptedData != IntPtr.Zero){
+						m_pCryptographyDllReleaseUnManagedMemory(IntPtrURLEncodedUnEncryptedData);
+					}
 				}
 			}
 			return stringEncryptedData;
@@ -180,7 +193,7 @@ namespace CryptographyDll
 		}
 
 		/// <summary>
-		/// Loading order: by bare name using the normal search path, then from the install folder,
+		/// Loading order: from the install folder, then by bare name using the normal search path,
 		/// then, inside the Excel workbook only, the x86 library from the ClickOnce folder.
 		/// </summary>
 		private bool DynamicallyLoadDll()
@@ -201,17 +214,19 @@ namespace CryptographyDll
 					 stringFullPath += m_DllName;
 
                     //Attempt to load secRMM10.dll
-                    // First Try and load it by name only. This will work if the dll is in the same folder as the .exe which loads it, or
-                    // if secRMM10.dll is in the path appropriate for the operating system.
+                    // First Try and load it from the install folder by its full path, so that a file of the same name in the working
+                    // directory or the search path is not loaded in its place.
      				
                     if(m_IntPtrDllHandle == IntPtr.Zero)
                     {
-                        m_IntPtrDllHandle = DynamicDllLoad.LoadLibrary(m_DllName);
+                        m_IntPtrDllHandle = DynamicDllLoad.LoadLibrary(stringFullPath);
                     }
 
+                    // Then by name only. This will work if the dll is in the same folder as the .exe which loads it, or
+                    // if secRMM10.dll is in the path appropriate for the operating system.
                     if(m_IntPtrDllHandle == IntPtr.Zero)
                     {
-                        m_IntPtrDllHandle = DynamicDllLoad.LoadLibrary(stringFullPath);
+                        m_IntPtrDllHandle = DynamicDllLoad.LoadLibrary(m_DllName);
                     }
      				
                     if(m_IntPtrDllHandle == IntPtr.Zero)
@@ -289,9 +304,15 @@ namespace CryptographyDll
 		//release the dynamically loaded unmanaged dll
 		protected virtual void Dispose(bool disposing)
 		{
-			// The handle is not reset to zero, so a second Dispose calls FreeLibrary again.
+			// The handle, the loaded flag and the delegates are reset, so a second Dispose frees nothing and
+			// a later Encrypt or Decrypt loads the library again.
 			if(m_IntPtrDllHandle != IntPtr.Zero){
 				bool boolRetVal = DynamicDllLoad.FreeLibrary(m_IntPtrDllHandle);
+				m_IntPtrDllHandle = IntPtr.Zero;
+				m_boolDllIsLoaded = false;
+				m_pCryptographyDllEncrypt = null;
+				m_pCryptographyDllDecrypt = null;
+				m_pCryptographyDllReleaseUnManagedMemory = null;
 			}
 		}
 

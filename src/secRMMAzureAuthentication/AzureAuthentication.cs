@@ -127,6 +127,8 @@ namespace secRMMAzureAuthentication
             Log("RequestAccessUsingUserIdPassword enter.");
 
             m_stringAzureTenantId = stringTenantId_in;
+            // The authority is built again from this tenant.
+            m_stringAzureAuthority = null;
             m_stringAzureApplicationId = stringApplicationId_in;
             m_stringUserId = stringUserId_in;
             m_stringPassword = stringPassword_in;
@@ -161,6 +163,8 @@ namespace secRMMAzureAuthentication
             bool l_bReturnCode = false;
 
             m_stringAzureTenantId = stringTenantId_in;
+            // The authority is built again from this tenant.
+            m_stringAzureAuthority = null;
             m_stringAzureApplicationId = stringApplicationId_in;
             m_AzureApplicationSecret = stringApplicationSecret_in;
 
@@ -197,6 +201,8 @@ namespace secRMMAzureAuthentication
             Log("RequestAccessUsingCertificate enter.");
 
             m_stringAzureTenantId = stringTenantId_in;
+            // The authority is built again from this tenant.
+            m_stringAzureAuthority = null;
             m_stringAzureApplicationId = stringApplicationId_in;
             m_stringCertificateNameInLocalStore = stringCertificatePathInLocalStore_in;
 
@@ -235,14 +241,10 @@ namespace secRMMAzureAuthentication
         {
             bool l_bReturnCode = false;
 
-            // The first token stored for a resource is kept. Later calls for the same resource are
-            // ignored and return false, so a fresh sign-in never replaces a cached token.
-            if (!m_DictionaryAccessTokens.ContainsKey(stringResourceId_in))
-            {
-                m_DictionaryAccessTokens.Add(stringResourceId_in, stringAccessToken_in);
-                Log(String.Format("SetAccessToken enter for {0}.", stringResourceId_in));
-                l_bReturnCode = true;
-            }
+            // A fresh sign-in replaces the token cached for the resource, so an expired one is not kept.
+            m_DictionaryAccessTokens[stringResourceId_in] = stringAccessToken_in;
+            Log(String.Format("SetAccessToken enter for {0}.", stringResourceId_in));
+            l_bReturnCode = true;
 
             return l_bReturnCode;
         }

@@ -41,12 +41,12 @@ namespace secRMM.Tests
         }
 
         // Fills the query dialog and presses the button.
-        private static void AnswerDialog(string stringSecret, DateTime DateTimeFrom, DateTime DateTimeTo, string stringButton)
+        private static void AnswerDialog(string stringSecret, DateTime DateTimeFrom, DateTime DateTimeTo, string stringButton, string stringTenant = "contoso-tenant")
         {
             Form form = WaitForm("secRMMGetDataFromAzureLog");
             form.Invoke((Action)(() =>
             {
-                form.Controls["textBoxAzureTenantId"].Text = "contoso-tenant";
+                form.Controls["textBoxAzureTenantId"].Text = stringTenant;
                 form.Controls["textBoxAzureLogAnalyticsWorkspaceId"].Text = "workspace-1";
                 form.Controls["textBoxAzureEntraAppId"].Text = "app-1";
                 form.Controls["textBoxAzureEntraAppSecret"].Text = stringSecret;
@@ -74,6 +74,14 @@ namespace secRMM.Tests
             Assert.Contains("OFFLINE", astringRows[2]);
         }
 
+        // The claims of the Log Analytics token the sign-in cached (the sign-in stand-in's token is its claims in base64).
+        private static string CachedTokenClaims()
+        {
+            Type type = Type.GetType("secRMMAzureAuthentication.AzureAuthentication, secRMMExcelWorkbook", true);
+            string stringToken = (string)type.GetMethod("GetAccessToken").Invoke(null, new object[] { "https://api.loganalytics.io/" });
+            return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(stringToken));
+        }
+
         [Fact]
         public void GetExistingDataWhileConnectedReadsAgainThroughDialog()
         {
@@ -81,9 +89,10 @@ namespace secRMM.Tests
             Assert.Equal(2, Rows(m_Host).Length);
             Click("buttonGetExistingData", () =>
             {
-                AnswerDialog("secret-1", Utc(1, 0, 0), Utc(9, 0, 0), "buttonOK");
+                AnswerDialog("secret-1", Utc(1, 0, 0), Utc(9, 0, 0), "buttonOK", "fabrikam-tenant");
                 AnswerMessageBox(DialogResult.Yes);   // clear the worksheet first
             });
+            Assert.Contains("tid=fabrikam-tenant;", CachedTokenClaims());   // the second sign-in's own tenant and token
             string[] astringRows = Rows(m_Host);
             Assert.Equal(5, astringRows.Length);
             Assert.Contains("WRITE STARTED", astringRows[4]);
