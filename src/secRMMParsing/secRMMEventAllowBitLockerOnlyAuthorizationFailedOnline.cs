@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace secRMMParsing
 {
@@ -64,9 +65,8 @@ namespace secRMMParsing
                 // shown as extra info.
                 if (!(m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].IndexOf(m_stringAdditionalEventInfoTag, StringComparison.CurrentCultureIgnoreCase) == -1))
                 {
-                    // Replace is case-sensitive, unlike the test above; a tag in different casing
-                    // passes the test but stays in the text.
-                    stringAdditionalEventInfo = m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].Replace(m_stringAdditionalEventInfoTag, "");
+                    // The tag is removed in any casing, as the test above finds it.
+                    stringAdditionalEventInfo = Regex.Replace(m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo], Regex.Escape(m_stringAdditionalEventInfoTag), "", RegexOptions.IgnoreCase);
                 }
             }
             // Always called, with an empty string when no tagged line was found.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Security;
@@ -356,7 +357,7 @@ namespace secRMMParsing
         public void AddCommonData()
         {
             // The time format is fixed to MM/dd/yyyy HH:mm:ss. OutputJson later parses it back
-            // with DateTime.Parse under the current culture.
+            // with the same format under the current culture.
             AddValue(String.Format("{0:MM/dd/yyyy HH:mm:ss}", m_DateTimeGenerated).Trim(), FieldOffset.Time);
             AddValue(m_stringMachineName, FieldOffset.Computer);
         }
@@ -659,9 +660,8 @@ namespace secRMMParsing
                 //check if info should be on this line, otherwise look in the next ones
                 if (m_ArrayOfMessageLines[intLineForAdditionalEventInfo_in].IndexOf(stringAdditionalEventInfoTag_in, StringComparison.CurrentCultureIgnoreCase) != -1)
                 {
-                    // The tag is found case-insensitively but removed with a case-sensitive
-                    // Replace, so a tag that differs only in case stays in the text.
-                    stringResult = m_ArrayOfMessageLines[intLineForAdditionalEventInfo_in].Replace(stringAdditionalEventInfoTag_in, "");
+                    // The tag is found and removed in any casing.
+                    stringResult = Regex.Replace(m_ArrayOfMessageLines[intLineForAdditionalEventInfo_in], Regex.Escape(stringAdditionalEventInfoTag_in), "", RegexOptions.IgnoreCase);
                 }
 
                 for (int intIndex = intLineForAdditionalEventInfo_in + 1; intIndex < m_ArrayOfMessageLines.Length; ++intIndex)
@@ -801,12 +801,17 @@ namespace secRMMParsing
         private void OutputCsv(string stringColumnValue_in)
         {
             // Because the builder is empty only before the first value, this puts commas between
-            // values. Values are written unescaped, so a comma inside a value splits it into extra
-            // CSV fields.
+            // values. A value holding a comma, quote or line break is quoted, its quotes doubled
+            // (RFC 4180), so it stays one CSV field.
             if (m_StringBuilder.Length != 0)
             {
                 //Append Comma only if it isn't the first item in the list
                 m_StringBuilder.Append(",");
+            }
+
+            if (stringColumnValue_in.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) != -1)
+            {
+                stringColumnValue_in = "\"" + stringColumnValue_in.Replace("\"", "\"\"") + "\"";
             }
 
             m_StringBuilder.AppendFormat("{0}", stringColumnValue_in);
@@ -835,9 +840,7 @@ namespace secRMMParsing
 
             if (!stringColumnName.Equals("Time", StringComparison.OrdinalIgnoreCase))
             {
-                // Escapes XML entities, then doubles backslashes for JSON. Double quotes become
-                // &quot; rather than \".
-                m_StringBuilder.AppendFormat("\"{0}\":\"{1}\",", stringColumnName, SecurityElement.Escape(stringColumnValue_in).Replace("\\", "\\\\"));
+                m_StringBuilder.AppendFormat("\"{0}\":\"{1}\",", stringColumnName, EscapeJson(stringColumnValue_in));
             }
             else
             {
@@ -845,13 +848,41 @@ namespace secRMMParsing
 
                 if (stringUTCDateTime != null)
                 {
-                    m_StringBuilder.AppendFormat("\"{0}\":\"{1}\",", stringColumnName, SecurityElement.Escape(stringUTCDateTime).Replace("\\", "\\\\"));
+                    m_StringBuilder.AppendFormat("\"{0}\":\"{1}\",", stringColumnName, EscapeJson(stringUTCDateTime));
                 }
                 else // Should never hit here, but ...
                 {
-                    m_StringBuilder.AppendFormat("\"{0}\":\"{1}\",", stringColumnName, SecurityElement.Escape(stringColumnValue_in).Replace("\\", "\\\\"));
+                    m_StringBuilder.AppendFormat("\"{0}\":\"{1}\",", stringColumnName, EscapeJson(stringColumnValue_in));
                 }
             }
+        }
+
+        /// <summary>
+        /// Escapes a value for a JSON string: quote and backslash get a backslash, control
+        /// characters such as the newlines of zip lines become \u00XX.
+        /// </summary>
+        private static string EscapeJson(string stringValue_in)
+        {
+            StringBuilder StringBuilderEscaped = new StringBuilder();
+
+            foreach (char charValue in stringValue_in)
+            {
+                if ((charValue == '"') || (charValue == '\\'))
+                {
+                    StringBuilderEscaped.Append('\\');
+                }
+
+                if (charValue < ' ')
+                {
+                    StringBuilderEscaped.AppendFormat("\\u{0:x4}", (int)charValue);
+                }
+                else
+                {
+                    StringBuilderEscaped.Append(charValue);
+                }
+            }
+
+            return StringBuilderEscaped.ToString();
         }
 
         private string ConvertLocalDateTimeToUTCDateTime(string stringLocalTime_in)
@@ -860,9 +891,10 @@ namespace secRMMParsing
 
             try
             {
-                // Parses the Time column text with the current culture and formats it again with
-                // the current culture. If parsing fails, the caller falls back to the local value.
-                stringUTCTime = DateTime.Parse(stringLocalTime_in).ToUniversalTime().ToString();
+                // Parses the Time column text with the fixed format AddCommonData wrote it in (its
+                // separators are the current culture's) and formats it again with the current
+                // culture. If parsing fails, the caller falls back to the local value.
+                stringUTCTime = DateTime.ParseExact(stringLocalTime_in, "MM/dd/yyyy HH:mm:ss", CultureInfo.CurrentCulture).ToUniversalTime().ToString();
             }
             catch (FormatException)
             {
@@ -1035,10 +1067,8 @@ namespace secRMMParsing
                         }
                         else if (blnIsMEMStatus)
                         {
-                            // Both IndexOf checks are case-insensitive. This branch is only
-                            // reached when "BitLocker" was found, so the second check is always
-                            // false and the colour stays green.
-                            if ((stringMessage.IndexOf("succeeded. ", StringComparison.CurrentCultureIgnoreCase) == -1) && (stringMessage.IndexOf("BitLocker", StringComparison.CurrentCultureIgnoreCase) == -1))
+                            // A BitLocker operation that did not report success is a failure.
+                            if (stringMessage.IndexOf("succeeded. ", StringComparison.CurrentCultureIgnoreCase) == -1)
                             {
                                 Color = Color.Red;
                             }

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
@@ -58,11 +59,10 @@ namespace secRMMParsing
             // additional event info
             if ((m_ArrayOfMessageLines.Length >= 5))
             {
-                // The tag is searched case-insensitively, but the Replace below is case-sensitive,
-                // so a tag in different case stays in the cell text.
+                // The tag is searched and removed in any casing.
                 if ((m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].IndexOf(m_stringAdditionalEventInfoTag, StringComparison.CurrentCultureIgnoreCase) != -1))
                 {
-                    stringAdditionalInfo = m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].Replace(m_stringAdditionalEventInfoTag, "");
+                    stringAdditionalInfo = Regex.Replace(m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo], Regex.Escape(m_stringAdditionalEventInfoTag), "", RegexOptions.IgnoreCase);
                 }
             }
             ProcessAdditionalInfoData(stringAdditionalInfo);

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace secRMMParsing
@@ -50,7 +51,7 @@ namespace secRMMParsing
             {
                 if ((m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].IndexOf(m_stringAdditionalEventInfoTag, StringComparison.CurrentCultureIgnoreCase) != -1))
                 {
-                    stringAdditionalInfo = m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].Replace(m_stringAdditionalEventInfoTag, "");
+                    stringAdditionalInfo = Regex.Replace(m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo], Regex.Escape(m_stringAdditionalEventInfoTag), "", RegexOptions.IgnoreCase);
                 }
             }
             ProcessAdditionalInfoData(stringAdditionalInfo);
@@ -173,6 +174,7 @@ namespace secRMMParsing
                     case secRMMEventBaseClass.FieldOffset.SourceFileLastWrite:
                     case secRMMEventBaseClass.FieldOffset.ProgramName:
                     case secRMMEventBaseClass.FieldOffset.ProgramPID:
+                    case secRMMEventBaseClass.FieldOffset.Message:
                     case secRMMEventBaseClass.FieldOffset.AdditionalProgramInfo:
                         blRetVal = true;
                         break;

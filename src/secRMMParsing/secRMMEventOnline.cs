@@ -126,8 +126,9 @@ namespace secRMMParsing
                         additionalInfoValue = stringTemp.Substring(intIndexFoundArray[i]);
                     }
 
-                    //remove this prefix
-                    additionalInfoValue = additionalInfoValue.Replace(stringFoundPrefixesArray[i], "");
+                    // The result is not kept, so the prefix stays in the value: the row colour
+                    // looks for it there ("Phone", "Mobile Device", "BitLocker").
+                    additionalInfoValue.Replace(stringFoundPrefixesArray[i], "");
 
                     additionaInfoDictionary.Add(stringFoundPrefixesArray[i], additionalInfoValue);
                 }
@@ -179,7 +180,7 @@ namespace secRMMParsing
                             }
                         }
                         // Intune data is comma-delimited. Each non-empty token goes on its own
-                        // line.
+                        // line, and the marker text stays in the first token.
                         string[] stringToken = kvp.Value.Split(new char[] { ',' });
                         foreach (string stringToSet in stringToken)
                         {

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace secRMMParsing
 {
@@ -51,9 +52,8 @@ namespace secRMMParsing
 			{
 				if (m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].IndexOf(m_stringAdditionalEventInfoTag, StringComparison.CurrentCultureIgnoreCase) != -1)
 				{
-					// Replace is case-sensitive, so a tag matched only by ignoring case is left in
-					// the text.
-					stringAdditionalEventInfo = m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo].Replace(m_stringAdditionalEventInfoTag, "");
+					// The tag is removed in any casing, as the test above finds it.
+					stringAdditionalEventInfo = Regex.Replace(m_ArrayOfMessageLines[m_intLineForAdditionalEventInfo], Regex.Escape(m_stringAdditionalEventInfoTag), "", RegexOptions.IgnoreCase);
 				}
 			}
 

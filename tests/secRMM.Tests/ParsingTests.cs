@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using System.Web.Script.Serialization;
 using secRMMParsing;
 using Xunit;
 using static secRMM.Tests.TestSupport;
@@ -69,15 +73,43 @@ namespace secRMM.Tests
             Assert.Contains("CONTOSO", all);
             Assert.Contains("Copy approved", relevant);
             Assert.DoesNotContain("CONTOSO", relevant);
+            Assert.Contains("<Message>Authorized Internal IDs List: USB2</Message>", secRMMEventBaseClass.CreateEventRecord(506, DateTime.Now, "PC1",
+                Lines("Head", Device, "Status: blocked", "Target File: E:\\run.exe", "Source File(s): PC1 E:", User, "Program: C:\\x.exe, PID: 42", "Authorized Internal IDs List: USB2")).Output("OnlyRelevantColumns", "xml"));
+        }
+
+        [Theory]
+        [InlineData("Additional SmartPhone Info: Login NOT PERFORMED", "Red")]
+        [InlineData("BitLocker encryption failed", "Red")]
+        [InlineData("BitLocker encryption succeeded. Drive E:", "Green")]
+        public void Online_events_are_coloured_by_their_additional_info(string info, string colour)
+        {
+            secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(400, DateTime.Now, "PC1",
+                Lines("Head", Device, "Status: ok", User, info));
+
+            Assert.Contains("bgcolor=\"" + colour + "\"", record.Output("AllColumns", "html"));
         }
 
         [Fact]
-        public void Online_additional_info_loses_its_label()
+        public void Output_keeps_each_value_whole_in_csv_and_json()
         {
-            secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(400, DateTime.Now, "PC1",
-                Lines("Head", Device, "Status: ok", User, "Additional CD/DVD Info: DVD-RW"));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                DateTime time = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Local);
+                secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(401, time, "PC1",
+                    Lines("Head", Device, "Status: ok", "Target File: E:\\a.txt", "Source File(s): C:\\a.txt", User, "Program: C:\\x.exe, /q, PID: 42", "Zip Contents: a, b & \"c\".txt", "d.txt"));
+                string info = "/q\nZip Contents: a, b & \"c\".txt\nd.txt";
 
-            Assert.Equal("DVD-RW", record.ListColumValues[24].Trim());
+                Assert.EndsWith(",\"" + info.Replace("\"", "\"\"") + "\"", record.Output("AllColumns", "csv"));
+                var json = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(record.Output("AllColumns", "json"));
+                Assert.Equal(info, json["AdditionalProgramInfo"]);
+                Assert.Equal(time.ToUniversalTime().ToString(), json["Time"]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
