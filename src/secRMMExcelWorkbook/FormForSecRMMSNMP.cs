@@ -493,7 +493,7 @@ namespace secRMMExcelWorkbook
                 stringBuilderCommandLine.Append(" ");
                 stringBuilderCommandLine.Append(stringSNMPEnterpriseOidHostAddress);
             }
-            else
+            else if ( "3" == stringSNMPVersion )
             {
                 string stringSNMPv3ContextName = textBoxSNMPv3ContextName.Text.Trim();
                 if( 0 != stringSNMPv3ContextName.Length )
@@ -664,6 +664,10 @@ namespace secRMMExcelWorkbook
                     MessageBox.Show(ex.Message + ". You do not have permission to run this program.");
                 }
             }
+            finally
+            {
+                proc.Dispose();
+            }
         }
 
 
@@ -676,6 +680,7 @@ namespace secRMMExcelWorkbook
 		private void checkBoxEnableSecRMMSNMP_CheckedChanged(object sender, System.EventArgs e)
 		{
 			buttonApply.Enabled  = true;
+			buttonSendTestTrap.Enabled = false;
 		}
 
 		private void comboBoxSNMPVersion_SelectedIndexChanged(object sender, System.EventArgs e)

@@ -228,6 +228,8 @@ namespace secRMMExcelWorkbook
 
         if (uint32returnStatus != 0)
         {
+          // Nothing was saved, so the dialog is not closed as accepted.
+          this.DialogResult = DialogResult.None;
           System.Windows.Forms.MessageBox.Show("Failed.");
         }
         else
@@ -292,8 +294,7 @@ namespace secRMMExcelWorkbook
         {
           if (textBoxSecRMMPropertyValue.SelectionLength != 0)
           {
-            string stringSelection = textBoxSecRMMPropertyValue.Text.Substring(textBoxSecRMMPropertyValue.SelectionStart, textBoxSecRMMPropertyValue.SelectionLength);
-            textBoxSecRMMPropertyValue.Text = textBoxSecRMMPropertyValue.Text.Replace(stringSelection, stringReturnUsers);
+            textBoxSecRMMPropertyValue.SelectedText = stringReturnUsers;
           }
           else
           {
@@ -317,8 +318,7 @@ namespace secRMMExcelWorkbook
         {
           if (textBoxSecRMMPropertyValue.SelectionLength != 0)
           {
-            string stringSelection = textBoxSecRMMPropertyValue.Text.Substring(textBoxSecRMMPropertyValue.SelectionStart, textBoxSecRMMPropertyValue.SelectionLength);
-            textBoxSecRMMPropertyValue.Text = textBoxSecRMMPropertyValue.Text.Replace(stringSelection, openFileDialog1.FileName);
+            textBoxSecRMMPropertyValue.SelectedText = openFileDialog1.FileName;
           }
           else
           {
@@ -398,8 +398,7 @@ namespace secRMMExcelWorkbook
           {
             if(textBoxSecRMMPropertyValue.SelectionLength != 0)
             {
-              string stringSelection = textBoxSecRMMPropertyValue.Text.Substring(textBoxSecRMMPropertyValue.SelectionStart, textBoxSecRMMPropertyValue.SelectionLength);
-              textBoxSecRMMPropertyValue.Text = textBoxSecRMMPropertyValue.Text.Replace(stringSelection, path);
+              textBoxSecRMMPropertyValue.SelectedText = path;
             }
             else
             {
@@ -440,8 +439,8 @@ namespace secRMMExcelWorkbook
           {
             // The buffer holds the info-level-1 structure, whose first field is a pointer. The
             // string data follows it, so reading starts IntPtr.Size bytes in. The read length is
-            // the whole buffer size, so the text is cut at the first NUL.
-            universalPath = Marshal.PtrToStringAnsi(new IntPtr(lpBuffer.ToInt64() + IntPtr.Size), lpBufferSize);
+            // the rest of the buffer, so the text is cut at the first NUL.
+            universalPath = Marshal.PtrToStringAnsi(new IntPtr(lpBuffer.ToInt64() + IntPtr.Size), lpBufferSize - IntPtr.Size);
             int index = universalPath.IndexOf('\0');
             if (index >= 0)
             {
@@ -476,9 +475,8 @@ namespace secRMMExcelWorkbook
 
     private void buttonInsertVariable_Click(object sender, EventArgs e)
     {
-      // This skips the blank first entry and the " " entries, since " " becomes "< >" only if
-      // chosen.
-      if ((this.comboBoxVariables.SelectedItem != null) && (this.comboBoxVariables.SelectedItem.ToString().Length != 0))
+      // This skips the blank first entry and the " " entries.
+      if ((this.comboBoxVariables.SelectedItem != null) && (this.comboBoxVariables.SelectedItem.ToString().Trim().Length != 0))
       {
         string stringTokenToInsert = "<" + this.comboBoxVariables.SelectedItem.ToString() + ">";
         this.InsertTextIntoTextBox(stringTokenToInsert);

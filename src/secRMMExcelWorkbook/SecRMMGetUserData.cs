@@ -73,8 +73,10 @@ namespace secRMMExcelWorkbook
 
                     // The local hive (Mono has no remote registry; an empty machine name meant this one).
                     Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine;
-                    Microsoft.Win32.RegistryKey key2 = key1.OpenSubKey(stringRegistryWindowsSecRMMMMCPath);
-                    stringAssemblyPath = (string)key2.GetValue(stringRegistryWindowsSecRMMMMCValueName);
+                    using (Microsoft.Win32.RegistryKey key2 = key1.OpenSubKey(stringRegistryWindowsSecRMMMMCPath))
+                    {
+                        stringAssemblyPath = (string)key2.GetValue(stringRegistryWindowsSecRMMMMCValueName);
+                    }
                 }
                 catch (Exception exception)
                 {
@@ -174,8 +176,9 @@ namespace secRMMExcelWorkbook
                 string stringLDAPPath = stringSplitterLDAPPaths[intLoopCounter].Trim();
                 bool boolAppendedUserBySid = false;
 
-                // The separator goes before every appended entry except the first.
-                if (stringBuilderConfigStringData.Length != 0)
+                // The separator goes before every appended entry except the first; an empty entry
+                // adds none.
+                if (stringBuilderConfigStringData.Length != 0 && (stringUser.Length > 0 || stringLDAPPath.Length > 0))
                 {
                     stringBuilderConfigStringData.Append(";");
                 }
@@ -194,18 +197,18 @@ namespace secRMMExcelWorkbook
                 }
                 if ((stringUser.Length > 0) && (!boolAppendedUserBySid))
                 {
-                    // The untrimmed entry is used from here on. "jane@corp" keeps only "jane"; an
-                    // '@' in the first position is not treated as a domain separator.
-                    int intIndexOfAt = stringSplitterUsers[intLoopCounter].IndexOf("@");
+                    // "jane@corp" keeps only "jane"; an '@' in the first position is not treated as
+                    // a domain separator.
+                    int intIndexOfAt = stringUser.IndexOf("@");
 
                     if (intIndexOfAt > 0)
                     {
                         // User name without @ domain
-                        stringBuilderConfigStringData.Append(stringSplitterUsers[intLoopCounter].Substring(0, intIndexOfAt));
+                        stringBuilderConfigStringData.Append(stringUser.Substring(0, intIndexOfAt));
                     }
                     else
                     {
-                        int intIndexOfBackSlash = stringSplitterUsers[intLoopCounter].IndexOf(@"\");
+                        int intIndexOfBackSlash = stringUser.IndexOf(@"\");
 
                         // With no domain part, the name is qualified with the target computer, or
                         // with this machine when none is given: "bob" becomes "PC1\bob".
@@ -226,7 +229,7 @@ namespace secRMMExcelWorkbook
                         }
 
                         // net user does not seem to support @ notation, only \.
-                        stringBuilderConfigStringData.Append(stringSplitterUsers[intLoopCounter]);
+                        stringBuilderConfigStringData.Append(stringUser);
                     }
                 }
                 if (boolUserCanOnlySelectOneUser_in)
@@ -245,33 +248,37 @@ namespace secRMMExcelWorkbook
            {
                try
                {
-                   DirectoryEntry directoryEntry = new DirectoryEntry(stringPath_in);
-
-                   DirectorySearcher directorySearcher = new DirectorySearcher(directoryEntry);
-                   // Only user objects match, so a group path yields null and the caller falls
-                   // back to the name text.
-                   directorySearcher.Filter = "(ObjectCategory=user)";
-                   SearchResult searchResult = directorySearcher.FindOne();
-                   if (searchResult != null)
+                   using (DirectoryEntry directoryEntry = new DirectoryEntry(stringPath_in))
+                   using (DirectorySearcher directorySearcher = new DirectorySearcher(directoryEntry))
                    {
-                       try
+                       // Only user objects match, so a group path yields null and the caller falls
+                       // back to the name text.
+                       directorySearcher.Filter = "(ObjectCategory=user)";
+                       SearchResult searchResult = directorySearcher.FindOne();
+                       if (searchResult != null)
                        {
-                           ResultPropertyValueCollection propertyValueCollection = searchResult.Properties["objectsid"];
-                           byte[] sidBytes = (byte[])propertyValueCollection[0];
-                           System.Security.Principal.SecurityIdentifier sid = new System.Security.Principal.SecurityIdentifier(sidBytes, 0);
-                           System.Security.Principal.NTAccount account = (System.Security.Principal.NTAccount)sid.Translate(typeof(System.Security.Principal.NTAccount));
-                           stringReturn = account.ToString();
-                       }
-                       catch (Exception exception)
-                       {
-                           string stringMessage = exception.Message;
+                           try
+                           {
+                               ResultPropertyValueCollection propertyValueCollection = searchResult.Properties["objectsid"];
+                               byte[] sidBytes = (byte[])propertyValueCollection[0];
+                               System.Security.Principal.SecurityIdentifier sid = new System.Security.Principal.SecurityIdentifier(sidBytes, 0);
+                               System.Security.Principal.NTAccount account = (System.Security.Principal.NTAccount)sid.Translate(typeof(System.Security.Principal.NTAccount));
+                               stringReturn = account.ToString();
+                           }
+                           catch (Exception exception)
+                           {
+                               string stringMessage = exception.Message;
 
-                       }
-                       if (stringReturn == null)
-                       {
-                           // Fallback when the SID cannot be mapped to an account name on this
-                           // machine.
-                           stringReturn = searchResult.GetDirectoryEntry().Properties["SamAccountName"].Value.ToString();
+                           }
+                           if (stringReturn == null)
+                           {
+                               // Fallback when the SID cannot be mapped to an account name on this
+                               // machine.
+                               using (DirectoryEntry directoryEntryResult = searchResult.GetDirectoryEntry())
+                               {
+                                   stringReturn = directoryEntryResult.Properties["SamAccountName"].Value.ToString();
+                               }
+                           }
                        }
                    }
                }

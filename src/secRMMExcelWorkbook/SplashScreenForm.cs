@@ -139,6 +139,11 @@ namespace secRMMExcelWorkbook
 
         protected override void Dispose(bool disposing)
         {
+            // The logo image keeps its file open until it is disposed.
+            if (disposing && (pictureBox1.Image != null))
+            {
+                pictureBox1.Image.Dispose();
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

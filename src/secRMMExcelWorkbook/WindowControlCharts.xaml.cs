@@ -214,6 +214,9 @@ namespace secRMMExcelWorkbook
         {
             BackgroundWorker backgroundWorker = sender as BackgroundWorker;
 
+            // The workers read the token source, so it is made before they start.
+            m_CancellationTokenSource = new CancellationTokenSource();
+
             foreach (Chart chartItem_loop in m_ObservableCollectionCharts)
             {
                 if (chartItem_loop.m_boolSelected == true)
@@ -227,13 +230,12 @@ namespace secRMMExcelWorkbook
                 }
             }
 
-            m_CancellationTokenSource = new CancellationTokenSource();
-
             Thread threadToSynchronizeWorkerThreads = new System.Threading.Thread(ThreadToSynchronizeWorkerThreads);
             threadToSynchronizeWorkerThreads.Start(m_intChartCountTotalSelectedByUser);
 
-            // The loop ends once the synchronizing thread has called CompleteAdding and the queue
-            // is drained, or once cancellation is requested.
+            // The loop ends once the queue is completed and drained, or once cancellation is
+            // requested; the synchronizing thread cancels right after CompleteAdding, so what is
+            // still queued then is reported after the loop.
             while (m_BlockingCollection.IsCompleted == false && m_CancellationTokenSource.IsCancellationRequested == false)
             {
                 try
@@ -248,6 +250,12 @@ namespace secRMMExcelWorkbook
                 {
                     //Task has received a cancellation request.
                 }
+            }
+
+            Chart chartItemLeft;
+            while (m_BlockingCollection.TryTake(out chartItemLeft))
+            {
+                backgroundWorker.ReportProgress(chartItemLeft.m_intProgress, chartItemLeft);
             }
 
             // The events are disposed only after the consumer loop has ended, which happens only
@@ -318,6 +326,10 @@ namespace secRMMExcelWorkbook
 
             string stringColumnToSearch = "B:B";
 
+            // Rows found by an earlier attempt are not kept.
+            m_intExcelRowContainingStartDate = 0;
+            m_intExcelRowContainingEndDate = 0;
+
             try
             {
                 //If 3 rows exist, then the first couple rows don't get searched.
@@ -334,8 +346,8 @@ namespace secRMMExcelWorkbook
 
                 for (int intExcelRow = 1; intExcelRow <= intExcelRowMax; intExcelRow++)
                 {
-                    DateTime dateTimeCellValue = range.Cells[intExcelRow].Value;
-                    if (dateTimeCellValue >= m_DateTimeStart)
+                    // An empty or non-date cell is skipped.
+                    if (range.Cells[intExcelRow].Value is DateTime dateTimeCellValue && dateTimeCellValue >= m_DateTimeStart)
                     {
                         // The stored row is 3 plus the 1-based index, less 1, of the first cell at or
                         // after the start time. For example, index 1 gives row 3.
@@ -348,8 +360,7 @@ namespace secRMMExcelWorkbook
                 // before the end time.
                 for (int intExcelRow = intExcelRowMax-1; intExcelRow >= 1; intExcelRow--)
                 {
-                    DateTime dateTimeCellValue = range.Cells[intExcelRow].Value;
-                    if (dateTimeCellValue <= m_DateTimeEnd)
+                    if (range.Cells[intExcelRow].Value is DateTime dateTimeCellValue && dateTimeCellValue <= m_DateTimeEnd)
                     {
                         m_intExcelRowContainingEndDate = Int32.Parse(stringRow) + intExcelRow - 1;
                         break;
@@ -476,10 +487,18 @@ namespace secRMMExcelWorkbook
                     }
 
                     // Adding under the UI lock keeps queued items in step with the collection
-                    // synchronization registered in the constructor.
-                    lock (m_objectLockForUI)
+                    // synchronization registered in the constructor. A full queue whose consumer
+                    // has stopped on cancellation gives up the add instead of blocking.
+                    try
                     {
-                        m_BlockingCollection.Add(chartItem);
+                        lock (m_objectLockForUI)
+                        {
+                            m_BlockingCollection.Add(chartItem, m_CancellationTokenSource.Token);
+                        }
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        break;
                     }
                 }
             }

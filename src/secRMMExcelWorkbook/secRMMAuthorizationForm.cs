@@ -156,6 +156,7 @@ namespace secRMMExcelWorkbook
                         {
                             /* do nothing */
                         }
+                        formForCheckBoxSecRMMProperties.Dispose();
                     }
                     else if (lstringPropertyCell == "AllowedUsers" ||
                         lstringPropertyCell == "AllowedPrograms" ||
@@ -176,6 +177,7 @@ namespace secRMMExcelWorkbook
                         {
                             /* do nothing */
                         }
+                        formForTextBoxSecRMMProperties.Dispose();
                     }
                     else if (lstringPropertyCell == "SNMP")
                     {
@@ -187,6 +189,7 @@ namespace secRMMExcelWorkbook
                         String lsecRMMAllowedSNMPManagers = lSecRMMWMI.GetSecRMMProperty(lstringPropertyCell);
                         formForSecRMMSNMP.Initialize(lstringPropertyCell, lsecRMMAllowedSNMPManagers);
                         formForSecRMMSNMP.ShowDialog();
+                        formForSecRMMSNMP.Dispose();
                     }
                     else
                     {

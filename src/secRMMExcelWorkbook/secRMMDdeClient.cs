@@ -42,6 +42,7 @@ namespace secRMMExcelWorkbook
             m_DdeClient.StartAdvise(m_stringDdeItem, 1, true, l_intAdviseLoopTimeOut);
             m_DdeClient.Advise += OnAdvise;
             m_secRMMExcelSheet.SetTitle(m_secRMMExcelSheet.m_stringDdeTitle);
+            l_boolReturnCode = true;
 
             return l_boolReturnCode;
         }

@@ -448,7 +448,7 @@ namespace secRMMExcelWorkbook
             ((Excel.LinearGradient)m_ExcelRangeTitle.Interior.Gradient).Degree = 90;
             ((Excel.LinearGradient)m_ExcelRangeTitle.Interior.Gradient).ColorStops.Clear();
             ((Excel.LinearGradient)m_ExcelRangeTitle.Interior.Gradient).ColorStops.Add(0).Color = Excel.XlRgbColor.rgbRed;
-            ((Excel.LinearGradient)m_ExcelRangeTitle.Interior.Gradient).ColorStops.Add(0).ThemeColor =
+            ((Excel.LinearGradient)m_ExcelRangeTitle.Interior.Gradient).ColorStops.Add(1).ThemeColor =
                 Convert.ToInt32(Excel.XlThemeColor.xlThemeColorLight2);
 
             // A DDE title is formed only when both a chart name and a window title are given. It
@@ -1066,8 +1066,7 @@ namespace secRMMExcelWorkbook
                     }
                     else if (boolBitLocker)
                     {
-                        if (!(stringAdditionalIfno.IndexOf("succeeded. ", StringComparison.CurrentCultureIgnoreCase) != -1 ||
-                            stringAdditionalIfno.IndexOf("BitLocker", StringComparison.CurrentCultureIgnoreCase) != -1))
+                        if (stringAdditionalIfno.IndexOf("succeeded. ", StringComparison.CurrentCultureIgnoreCase) == -1)
                         {
                             oleColor = Excel.XlRgbColor.rgbRed;
                         }
@@ -1675,13 +1674,15 @@ namespace secRMMExcelWorkbook
                 m_secRMMCore.stringCurrentSecRMMDataSourceComputerPassword);
 
             // The dialog is shown only when GetsecRMMProperties returns non-zero. Its result is
-            // not used.
+            // not used, and the form is disposed either way.
             if (DialogsecRMMAuthorizationForm.GetsecRMMProperties() != 0)
             {
                 if (DialogsecRMMAuthorizationForm.ShowDialog() == DialogResult.OK)
                 {
                 }
             }
+
+            DialogsecRMMAuthorizationForm.Dispose();
         }
 
         /// <summary>
@@ -1868,11 +1869,12 @@ namespace secRMMExcelWorkbook
                 Microsoft.Win32.RegistryKey oRegistryKeyLocalMachine =
                                     Microsoft.Win32.Registry.LocalMachine;
 
-                Microsoft.Win32.RegistryKey oRegistryKeySecRMMSnapIns =
-                                    oRegistryKeyLocalMachine.OpenSubKey(stringSecRMMSnapInsRegistryKeyName);
-
-                stringSecRMMInstallationDirectory =
+                using (Microsoft.Win32.RegistryKey oRegistryKeySecRMMSnapIns =
+                                    oRegistryKeyLocalMachine.OpenSubKey(stringSecRMMSnapInsRegistryKeyName))
+                {
+                    stringSecRMMInstallationDirectory =
                                     (string)oRegistryKeySecRMMSnapIns.GetValue(stringSecRMMSnapInsRegistryValueName);
+                }
             }
             catch(Exception ex)
             {

@@ -326,10 +326,15 @@ namespace secRMMExcelWorkbook
                 //here the user has removed all filters. Put back the All filter
                 checkBoxFilterAll.Checked = true;
             }
-            // Unlike the routing method above, this call is not wrapped in a try. It also does not
-            // check oSheet for null, so it relies on the active sheet being a worksheet.
-            Worksheet oSheet = Globals.Factory.GetVstoObject(Globals.ThisWorkbook.Application.ActiveSheet);
-            if (oSheet.Tag != null)
+            // As in the routing method above, a sheet that is not a worksheet (e.g. a chart sheet)
+            // leaves oSheet null and the filter is not applied.
+            Worksheet oSheet = null;
+            try
+            {
+                oSheet = Globals.Factory.GetVstoObject(Globals.ThisWorkbook.Application.ActiveSheet);
+            }
+            catch (Exception) { }
+            if (oSheet != null && oSheet.Tag != null)
             {
                 if (oSheet.Tag is secRMMExcelSheet)
                 {

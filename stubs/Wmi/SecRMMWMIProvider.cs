@@ -52,9 +52,20 @@ namespace System.Management
                     int intIndex = listProperties.FindIndex(x => x.Key == stringName);
                     if (intIndex >= 0) { listProperties.RemoveAt(intIndex); } else { intIndex = listProperties.Count; }
                     if (stringValue != null) { listProperties.Insert(intIndex, new KeyValuePair<string, string>(stringName, stringValue)); }
-                    File.WriteAllLines(PropertyFile, listProperties.Select(x => x.Key + "~" + x.Value.Replace("\n", "\n\t")));
+                    // A property file that cannot be written (e.g. held open by another program) is left as
+                    // it is, and the method returns a failure status, as the provider does.
                     ManagementBaseObject outSetProperty = new ManagementBaseObject("ReturnValue");
-                    outSetProperty["ReturnValue"] = 0u;
+                    try
+                    {
+                        using (FileStream stream = new FileStream(PropertyFile, FileMode.Open, FileAccess.Write, FileShare.Read))
+                        using (StreamWriter writer = new StreamWriter(stream))
+                        {
+                            stream.SetLength(0);
+                            foreach (KeyValuePair<string, string> property in listProperties) { writer.WriteLine(property.Key + "~" + property.Value.Replace("\n", "\n\t")); }
+                        }
+                        outSetProperty["ReturnValue"] = 0u;
+                    }
+                    catch (IOException exception) { outSetProperty["ReturnValue"] = (uint)exception.HResult; }
                     return outSetProperty;
                 default:
                     // WriteToNTEventLog: log 3 is the Application log; the type is an EventLogEntryType value.

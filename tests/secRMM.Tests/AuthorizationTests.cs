@@ -140,8 +140,9 @@ namespace secRMM.Tests
                     ClickRow(form, "AllowedUsers");
                     formEditor = WaitForm("FormForTextBoxSecRMMProperties");
                 }
-                // The user picker adds a local account; the advanced editor drops the repeated entry.
-                Do(formEditor, () => Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue").Text = "");
+                // The user picker puts a local account in place of the selected entry only (not of "bin" in "sbin");
+                // the advanced editor drops the repeated entry.
+                Do(formEditor, () => { TextBox textBox = Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue"); textBox.Text = "bin;sbin"; textBox.Select(0, 3); });
                 formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonDialogHelper").PerformClick()));
                 Form formPicker = WaitForm("Select Users");
                 Do(formPicker, () => { ListBox list = Find<ListBox>(formPicker, "listBoxUsers"); list.SelectedItem = "root"; Find<Button>(formPicker, "buttonOK").PerformClick(); });
@@ -157,8 +158,91 @@ namespace secRMM.Tests
                 Do(form, () => form.Close());
             });
             Assert.Equal("Please replace the '?' with a property name.", stringRefused);
-            Assert.Equal("localhost\\root", stringGrid);
-            Assert.Contains("AllowedUsers~localhost\\root", File.ReadAllLines(m_stringPropertyFile));
+            Assert.Equal("localhost\\root;sbin", stringGrid);
+            Assert.Contains("AllowedUsers~localhost\\root;sbin", File.ReadAllLines(m_stringPropertyFile));
+        }
+
+        [Fact]
+        public void PickedUserNamesAreTrimmed()
+        {
+            Type type = Type.GetType("secRMMExcelWorkbook.SecRMMGetUserData, secRMMExcelWorkbook");
+            object objectUsers = type.GetMethod("ParseUsers", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Activator.CreateInstance(type), new object[] { "bob; jane@corp", ";", false, "PC1" });
+            Assert.Equal("PC1\\bob;jane", objectUsers);
+        }
+
+        // Opens the list editor of the setting with the text in it and its first characters selected.
+        private static Form EditorWithSelection(Form formAuthorization, string stringName, string stringText, int intSelected)
+        {
+            ClickRow(formAuthorization, stringName);
+            Form formEditor = WaitForm("FormForTextBoxSecRMMProperties");
+            Do(formEditor, () => { TextBox textBox = Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue"); textBox.Text = stringText; textBox.Select(0, intSelected); });
+            return formEditor;
+        }
+
+        private static string EditorText(Form formEditor)
+        {
+            return (string)formEditor.Invoke((Func<string>)(() => Find<TextBox>(formEditor, "textBoxSecRMMPropertyValue").Text));
+        }
+
+        [Fact]
+        public void ProgramPickerReplacesSelectionAndFailedSaveKeepsGrid()
+        {
+            string stringPicked = null, stringFailed = null, stringGrid = null;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("secRMMAuthorizationForm");
+                Form formEditor = EditorWithSelection(form, "AllowedPrograms", "sh;/bin/bash", 2);
+                formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonDialogHelper").PerformClick()));
+                Form formOpen = WaitForm("Open");
+                Do(formOpen, () =>
+                {
+                    Label label = formOpen.Controls.OfType<Label>().First(x => x.Text == "File name:");
+                    formOpen.Controls.OfType<ComboBox>().OrderBy(x => Math.Abs(x.Top - label.Top)).First().Text = "/bin/sh";
+                    formOpen.Controls.OfType<Button>().First(x => x.Text == "Open").PerformClick();
+                });
+                WaitClosed(formOpen);
+                stringPicked = EditorText(formEditor);
+                // The agent cannot store the setting while its file is held.
+                using (new FileStream(m_stringPropertyFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonOK").PerformClick()));
+                    stringFailed = AnswerMessageBox();
+                }
+                // Mono closes the modal form anyway (see above); elsewhere it stays open for another try.
+                Thread.Sleep(500);
+                if (!formEditor.IsDisposed && formEditor.Visible)
+                    Do(formEditor, () => Find<Button>(formEditor, "buttonCancel").PerformClick());
+                WaitClosed(formEditor);
+                stringGrid = GridValue(form, "AllowedPrograms");
+                Do(form, () => form.Close());
+            });
+            Assert.Equal("/bin/sh;/bin/bash", stringPicked);
+            Assert.Equal("Failed.", stringFailed);
+            Assert.Equal("", stringGrid);
+            Assert.Contains("AllowedPrograms~", File.ReadAllLines(m_stringPropertyFile));
+        }
+
+        [Fact]
+        public void DirectoryPickerReplacesOnlyTheSelection()
+        {
+            string stringPicked = null;
+            Click("buttonAuthorization", () =>
+            {
+                Form form = WaitForm("secRMMAuthorizationForm");
+                Form formEditor = EditorWithSelection(form, "AllowedDirectories", "tmp;/var/tmp\\", 3);
+                // The user browses to /tmp.
+                Do(formEditor, () => ((FolderBrowserDialog)formEditor.GetType().GetField("folderBrowserDialog1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(formEditor)).SelectedPath = "/tmp");
+                formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonDialogHelper").PerformClick()));
+                Form formBrowse = WaitForm("Browse For Folder");
+                Do(formBrowse, () => formBrowse.Controls.OfType<Button>().First(x => x.Text == "OK").PerformClick());
+                WaitClosed(formBrowse);
+                stringPicked = EditorText(formEditor);
+                Do(formEditor, () => Find<Button>(formEditor, "buttonCancel").PerformClick());
+                WaitClosed(formEditor);
+                Do(form, () => form.Close());
+            });
+            Assert.Equal("/tmp\\;/var/tmp\\", stringPicked);
         }
 
         [Fact]
