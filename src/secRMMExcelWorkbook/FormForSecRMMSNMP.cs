@@ -140,6 +140,8 @@ namespace secRMMExcelWorkbook
 				uintRes = UpdateSecRMMSNMPProperties();
 				if( 0 != uintRes )
 				{
+					// buttonOK has DialogResult OK; clearing it keeps the modal dialog open.
+					DialogResult = DialogResult.None;
 					MessageBox.Show(
 						"Failed."  
 						);
