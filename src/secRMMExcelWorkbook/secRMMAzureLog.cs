@@ -219,8 +219,9 @@ namespace secRMMExcelWorkbook
                                                                     m_stringAPIVersion,
                                                                     m_stringWorkspaceId);
 
-            String l_stringFromDateTime = m_DateTimeFrom.ToString("MM/dd/yyyy HH:mm:ss");
-            String l_stringToDateTime = m_DateTimeTo.ToString("MM/dd/yyyy HH:mm:ss");
+            // Log Analytics times are UTC; the picked times are local.
+            String l_stringFromDateTime = m_DateTimeFrom.ToUniversalTime().ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            String l_stringToDateTime = m_DateTimeTo.ToUniversalTime().ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
             String l_stringQuery = @"""query"":  ""{0} | where TimeGenerated between (datetime({1}) .. datetime({2}))""";
             String l_stringJSONQuery = "{" + String.Format(l_stringQuery, m_stringLogName, l_stringFromDateTime, l_stringToDateTime) + "}";
@@ -240,9 +241,10 @@ namespace secRMMExcelWorkbook
                 l_HttpWebRequest.ContentType = "application/json";
                 l_HttpWebRequest.ContentLength = l_ByteArrayJSONQuery.Length;
 
-                Stream l_streamrequest = l_HttpWebRequest.GetRequestStream();
-                l_streamrequest.Write(l_ByteArrayJSONQuery, 0, l_ByteArrayJSONQuery.Length);
-                l_streamrequest.Close();
+                using (Stream l_streamrequest = l_HttpWebRequest.GetRequestStream())
+                {
+                    l_streamrequest.Write(l_ByteArrayJSONQuery, 0, l_ByteArrayJSONQuery.Length);
+                }
             }
             catch (WebException E)
             {
@@ -300,6 +302,8 @@ namespace secRMMExcelWorkbook
                 }
                 catch (Exception E)
                 {
+                    // Rows that could not be parsed are not passed on.
+                    m_AzureLogAnalyticsData = null;
                     m_stringErrorMessage = E.Message;
                 }
             }
@@ -316,71 +320,61 @@ namespace secRMMExcelWorkbook
             int l_intPositionInRowsOfData = m_stringJSONAzureLogAnalyticsData.IndexOf("\"rows\":");
             if (l_intPositionInRowsOfData == -1) return;
 
-            l_intPositionInRowsOfData = l_intPositionInRowsOfData + "\"rows\":".Length;
-            l_intPositionInRowsOfData = m_stringJSONAzureLogAnalyticsData.IndexOf("[", l_intPositionInRowsOfData);
-            l_intPositionInRowsOfData++;
+            // Each row is a JSON array of column values; the JSON reader takes it apart, so a value may
+            // hold commas, brackets, quotes or backslashes.
+            AzureLogAnalyticsRowValuesData l_AzureLogAnalyticsRowValuesData;
+            using (MemoryStream l_MemoryStream = new MemoryStream(Encoding.UTF8.GetBytes(m_stringJSONAzureLogAnalyticsData)))
+            {
+                l_AzureLogAnalyticsRowValuesData = (AzureLogAnalyticsRowValuesData)new DataContractJsonSerializer(typeof(AzureLogAnalyticsRowValuesData)).ReadObject(l_MemoryStream);
+            }
 
+            int l_intTable = 0;
             foreach (var l_AzureLogAnalyticsData in m_AzureLogAnalyticsData.tables)
             {
                 m_intRecordsRetrievedCount = 0;
                 foreach (var l_stringRowsData in l_AzureLogAnalyticsData.rows)
                 {
-                    l_intPositionInRowsOfData = m_stringJSONAzureLogAnalyticsData.IndexOf("[", l_intPositionInRowsOfData);
-                    if (l_intPositionInRowsOfData != -1)
-                    {
-                        int l_intEndOfRowdata = m_stringJSONAzureLogAnalyticsData.IndexOf("]", l_intPositionInRowsOfData);
-                        if (l_intEndOfRowdata != -1)
-                        {
-                            String l_stringrowData = m_stringJSONAzureLogAnalyticsData.Substring(l_intPositionInRowsOfData + 1, l_intEndOfRowdata - l_intPositionInRowsOfData - 1);
-                            String[] l_AstringrowData = l_stringrowData.Split(new char[] { ',' });
-                            int l_introwDatacount = 0;
+                    String[] l_AstringrowData = l_AzureLogAnalyticsRowValuesData.tables[l_intTable].rows[m_intRecordsRetrievedCount].ToArray();
+                    int l_introwDatacount = 0;
 
-                            for (int l_intRowDataUnwrap = 0; l_intRowDataUnwrap < l_AstringrowData.Length; l_intRowDataUnwrap++)
-                            {
-                                l_AstringrowData[l_intRowDataUnwrap] = l_AstringrowData[l_intRowDataUnwrap].Replace("\"", "").Replace("\\\\", "\\");
-                            }
+                    l_stringRowsData.TenantId = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.SourceSystem = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.MG = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.ManagementGroupName = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.TimeGenerated = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.Computer = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.RawData = l_AstringrowData[l_introwDatacount++];
 
-                            l_stringRowsData.TenantId = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.SourceSystem = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.MG = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.ManagementGroupName = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.TimeGenerated = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.Computer = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.RawData = l_AstringrowData[l_introwDatacount++];
-
-                            l_stringRowsData.Event_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.Time_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.User_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.UserSID_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.Drive_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.Volume_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.DeviceDescription_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.SerialNumber_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.Model_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.InternalID_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.TargetFile_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.SourceFile_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.SourceFileSize_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.SourceFileLastWrite_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.ProgramName_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.ProgramPID_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.Message = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.PropertyName_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.PropertyAction_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.PropertyValue_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.PreviousPropertyValue_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.ConfigurationTarget_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.PropertyOperationStatus_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.AdditionalProgramInfo_s = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData.Type = l_AstringrowData[l_introwDatacount++];
-                            l_stringRowsData._ResourceId = l_AstringrowData[l_introwDatacount++];
-                        }
-
-                        l_intPositionInRowsOfData = l_intEndOfRowdata;
-                    }
+                    l_stringRowsData.Event_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.Time_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.User_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.UserSID_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.Drive_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.Volume_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.DeviceDescription_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.SerialNumber_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.Model_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.InternalID_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.TargetFile_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.SourceFile_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.SourceFileSize_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.SourceFileLastWrite_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.ProgramName_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.ProgramPID_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.Message = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.PropertyName_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.PropertyAction_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.PropertyValue_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.PreviousPropertyValue_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.ConfigurationTarget_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.PropertyOperationStatus_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.AdditionalProgramInfo_s = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData.Type = l_AstringrowData[l_introwDatacount++];
+                    l_stringRowsData._ResourceId = l_AstringrowData[l_introwDatacount++];
 
                     m_intRecordsRetrievedCount++;
                 }
+                l_intTable++;
             }
         }
 
@@ -402,7 +396,7 @@ namespace secRMMExcelWorkbook
             {
                 foreach (var l_stringRowsData in l_AzureLogAnalyticsData.rows)
                 {
-                    DateTime l_DateTime = Convert.ToDateTime(l_stringRowsData.Time_s != "" ? l_stringRowsData.Time_s : l_stringRowsData.TimeGenerated);
+                    DateTime l_DateTime = Convert.ToDateTime(l_stringRowsData.Time_s != "" ? l_stringRowsData.Time_s : l_stringRowsData.TimeGenerated, System.Globalization.CultureInfo.InvariantCulture);
 
                     secRMMParsing.secRMMEventGeneric l_secRMMEventGeneric = new secRMMParsing.secRMMEventGeneric(0, l_DateTime,
                         l_stringRowsData.Computer, l_stringRowsData.Message);
@@ -602,6 +596,23 @@ namespace secRMMExcelWorkbook
         {
             [DataMember]
             public List<AzureLogAnalyticsTablesData> tables = null;
+        };
+
+        /*
+         * the same tables with each row's column values in order (read by ParseRowData)
+         */
+        [DataContract]
+        public class AzureLogAnalyticsRowValuesData
+        {
+            [DataMember]
+            public List<AzureLogAnalyticsTableRowValuesData> tables = null;
+        };
+
+        [DataContract]
+        public class AzureLogAnalyticsTableRowValuesData
+        {
+            [DataMember]
+            public List<List<String>> rows = null;
         };
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -14,7 +15,7 @@ using static secRMM.Tests.TestSupport;
 namespace secRMM.Tests
 {
     // The Azure Log jobs, through the host example's ribbon clicks. The Log Analytics stand-in serves its sample
-    // rows (2024-03-04 08:59 .. 2024-03-08 16:45 UTC) on the loopback address the workbook's setting names.
+    // rows (2024-03-04 08:59 .. 2024-03-13 16:45 UTC) on the loopback address the workbook's setting names.
     public class AzureTests
     {
         private static readonly string s_stringDataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "secRMM_CL.tsv");
@@ -70,6 +71,9 @@ namespace secRMM.Tests
             Assert.Equal(3, astringRows.Length);
             Assert.Contains("WRITE COMPLETED", astringRows[0]);
             Assert.Contains("PC-SALES-07", astringRows[0]);
+            // Values with commas stay in their columns.
+            Assert.Contains("| E:\\Q1, Q2.xlsx | C:\\Users\\alice\\Documents\\Q1, Q2.xlsx | 48213 |", astringRows[0]);
+            Assert.Contains("| EXCEL.EXE | 4120 | Write completed to E:\\Q1, Q2.xlsx |", astringRows[0]);
             Assert.Contains("USER AUTHORIZATION", astringRows[1]);
             Assert.Contains("OFFLINE", astringRows[2]);
         }
@@ -87,11 +91,22 @@ namespace secRMM.Tests
         {
             Click("checkBoxAzureLog", () => AnswerDialog("secret-1", Utc(4, 0, 0), Utc(4, 23, 0), "buttonOK"));
             Assert.Equal(2, Rows(m_Host).Length);
-            Click("buttonGetExistingData", () =>
+            // Read again by a user whose culture has the Thai Buddhist calendar: the query's range and the rows'
+            // times are still read as the service writes them.
+            CultureInfo cultureInfo = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("th-TH");
+            try
             {
-                AnswerDialog("secret-1", Utc(1, 0, 0), Utc(9, 0, 0), "buttonOK", "fabrikam-tenant");
-                AnswerMessageBox(DialogResult.Yes);   // clear the worksheet first
-            });
+                Click("buttonGetExistingData", () =>
+                {
+                    AnswerDialog("secret-1", Utc(1, 0, 0), Utc(14, 0, 0), "buttonOK", "fabrikam-tenant");
+                    AnswerMessageBox(DialogResult.Yes);   // clear the worksheet first
+                });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = cultureInfo;
+            }
             Assert.Contains("tid=fabrikam-tenant;", CachedTokenClaims());   // the second sign-in's own tenant and token
             string[] astringRows = Rows(m_Host);
             Assert.Equal(5, astringRows.Length);
@@ -105,7 +120,7 @@ namespace secRMM.Tests
             Assert.Empty(Rows(m_Host));
             Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), x => x.GetType().Name == "MessageBoxForm");
 
-            string stringRefused = null, stringUnreachable = null;
+            string stringRefused = null, stringUnreachable = null, stringShort = null, stringShortFile = Path.GetTempFileName();
             Click("buttonGetExistingData", () =>
             {
                 AnswerDialog("", Utc(1, 0, 0), Utc(9, 0, 0), "buttonOK");
@@ -119,14 +134,26 @@ namespace secRMM.Tests
                     AnswerDialog("secret-1", Utc(1, 0, 0), Utc(9, 0, 0), "buttonOK");
                     stringUnreachable = AnswerMessageBox(DialogResult.OK);
                 });
+
+                // A table without its last column (_ResourceId): its rows can't be read, and none are shown.
+                File.WriteAllLines(stringShortFile, File.ReadAllLines(s_stringDataFile).Select(x => x.Substring(0, x.LastIndexOf('\t'))));
+                s_LogAnalyticsServer = new LogAnalyticsServer(s_intPort, stringShortFile);
+                s_LogAnalyticsServer.Start();
+                Click("buttonGetExistingData", () =>
+                {
+                    AnswerDialog("secret-1", Utc(1, 0, 0), Utc(14, 0, 0), "buttonOK");
+                    stringShort = AnswerMessageBox(DialogResult.OK);
+                });
             }
             finally
             {
+                s_LogAnalyticsServer.Stop();
                 s_LogAnalyticsServer = new LogAnalyticsServer(s_intPort, s_stringDataFile);
                 s_LogAnalyticsServer.Start();
             }
             Assert.Contains("Canceling attempt to contact service", stringRefused);
             Assert.Contains("refused", stringUnreachable);
+            Assert.Contains("outside the bounds", stringShort);
             Assert.Empty(Rows(m_Host));
         }
     }
