@@ -115,19 +115,20 @@ namespace secRMMExcelWorkbook
                                     break;
                                 }
 
-                                Login login = new Login(m_stringWMIConnectErrorMessage);
-
-                                if (login.ShowDialog() == DialogResult.OK)
+                                using (Login login = new Login(m_stringWMIConnectErrorMessage))
                                 {
-                                    m_ConnectionOptions.Username = login.UserName;
-                                    m_ConnectionOptions.Password = login.Password;
-                                    // The next pass builds a new scope with the updated
-                                    // credentials.
-                                    m_ManagementScope = null;
-                                }
-                                else
-                                {
-                                    break;
+                                    if (login.ShowDialog() == DialogResult.OK)
+                                    {
+                                        m_ConnectionOptions.Username = login.UserName;
+                                        m_ConnectionOptions.Password = login.Password;
+                                        // The next pass builds a new scope with the updated
+                                        // credentials.
+                                        m_ManagementScope = null;
+                                    }
+                                    else
+                                    {
+                                        break;
+                                    }
                                 }
                             }
                         }
@@ -161,6 +162,8 @@ namespace secRMMExcelWorkbook
                 }
                 catch (Exception exception)
                 {
+                    // Not connected until the provider's instance is set up; the next call tries again.
+                    m_boolConnectedToWMI = false;
                     MessageBox.Show(exception.Message);
                 }
             }

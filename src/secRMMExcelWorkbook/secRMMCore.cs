@@ -235,11 +235,12 @@ namespace secRMMExcelWorkbook
         private bool GetSecRMMEventLogStaticNewAPI(bool boolProcessData_in, bool boolSuppressErrors_in)
         {
             bool boolReturnValue = false;
+            EventLogSession eventLogSessionCustomCredentials = null;
 
             try
             {
                 // Get EventLogSession in case there are custom credentials.
-                EventLogSession eventLogSessionCustomCredentials = GetEventLogSession(boolSuppressErrors_in);
+                eventLogSessionCustomCredentials = GetEventLogSession(boolSuppressErrors_in);
 
 
                 // Set string containing query.
@@ -277,7 +278,7 @@ namespace secRMMExcelWorkbook
                 else
                 // Process the Archive, *.etl files
                 {
-                    this.GetSecRMMEventMultipleArchives(boolProcessData_in, boolSuppressErrors_in);
+                    boolReturnValue = this.GetSecRMMEventMultipleArchives(boolProcessData_in, boolSuppressErrors_in);
                 }
             }
             catch (System.Diagnostics.Eventing.Reader.EventLogNotFoundException eventLogNotFoundException)
@@ -291,6 +292,14 @@ namespace secRMMExcelWorkbook
             catch (Exception exception)
             {
                 m_stringExceptionMessage = m_stringExceptionMessage + "EventLogQuery API(.Net4.0) Exception\n" + exception.Message + "\n";
+            }
+            finally
+            {
+                // The session is not needed once the log has been read.
+                if (eventLogSessionCustomCredentials != null)
+                {
+                    eventLogSessionCustomCredentials.Dispose();
+                }
             }
 
             // Done.
@@ -347,6 +356,10 @@ namespace secRMMExcelWorkbook
                     // Reset query.
                     EventLogQuery = null;
                 }
+            }
+            if (eventLogSessionCustomCredentials != null)
+            {
+                eventLogSessionCustomCredentials.Dispose();
             }
 
             // Done.
@@ -450,6 +463,8 @@ namespace secRMMExcelWorkbook
                     SplashScreen.UdpateStatusText("Processed " + ulongRecordCounter.ToString() + " Event Log records.");
 
                 }    // end of if (boolProcessData_in == true)
+
+                EventLogReader.Dispose();
             }
 
 
@@ -761,13 +776,13 @@ namespace secRMMExcelWorkbook
             // ends inclusive. Both bounds are in UTC because SystemTime is stored in UTC.
             string queryString = "*[System[TimeCreated[@SystemTime>='" + DateTimeFrom + "' and @SystemTime<='" + DateTimeTo + "']]]";
 
+            // Get EventLogSession in case there are custom credentials.
+            EventLogSession eventLogSessionCustomCredentials = null;
+            EventLogReader EventLogReader = null;
+
             // Read secRMM event log.
             try
             {
-                // Get EventLogSession in case there are custom credentials.
-                EventLogSession eventLogSessionCustomCredentials = null;
-
-
                 // Set query.
                 EventLogQuery EventLogQuery = new EventLogQuery(this.stringEventLogName, PathType.LogName, queryString);
 
@@ -781,7 +796,7 @@ namespace secRMMExcelWorkbook
 
 
                 // Read records.
-                EventLogReader EventLogReader = new EventLogReader(EventLogQuery);
+                EventLogReader = new EventLogReader(EventLogQuery);
 
 
                 // Read entries.
@@ -840,6 +855,18 @@ namespace secRMMExcelWorkbook
             {
                 m_stringExceptionMessage = m_stringExceptionMessage + "EventLogQuery API(.Net4.0) Exception\n" + exception.Message + "\n";
             }
+            finally
+            {
+                // Reader and session are not needed once the log has been read.
+                if (EventLogReader != null)
+                {
+                    EventLogReader.Dispose();
+                }
+                if (eventLogSessionCustomCredentials != null)
+                {
+                    eventLogSessionCustomCredentials.Dispose();
+                }
+            }
 
 
             // Done.
@@ -860,6 +887,12 @@ namespace secRMMExcelWorkbook
 
                 // Log to get.
                 EventLog.Log = this.stringEventLogName;
+
+                // Another computer's log is read there, as in GetSecRMMEventLogStaticOldAPI.
+                if ((m_stringCurrentSecRMMDataSourceComputerName != m_stringLocalComputerName) && (m_stringCurrentSecRMMDataSourceComputerName != "."))
+                {
+                    EventLog.MachineName = m_stringCurrentSecRMMDataSourceComputerName;
+                }
 
 
                 // Ste up LINQ query.
@@ -1107,9 +1140,9 @@ namespace secRMMExcelWorkbook
 
                 // Create a connection to the SCCM server.
                 WqlConnectionManager wqlConnection = null;
-                // A connection is attempted only when a password was decrypted, so a value with
-                // fewer than three lines never connects to the server.
-                if (stringSCCMPassword != null)
+                // A connection is attempted only when a site server is given and a password was
+                // decrypted, so a value with fewer than three lines never connects to the server.
+                if ((stringSCCMPassword != null) && (stringMachineName != null))
                 {
                     try
                     {
@@ -1155,30 +1188,28 @@ namespace secRMMExcelWorkbook
                         {
                             // Convert SCCM dates to invariant.
                             string stringDateTimeFrom = DateTimeFrom_in.ToUniversalTime().ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
-                            // The date part uses the invariant MM/dd/yyyy format but the time part
-                            // uses the current culture's short time. The pair is then parsed back
-                            // with the current culture, so both strings must round-trip under that
-                            // culture. Seconds are dropped here, so the range has minute
-                            // resolution.
-                            string stringTimeFrom = DateTimeFrom_in.ToUniversalTime().ToShortTimeString();
+                            // Date and time are written and parsed back in the invariant culture,
+                            // whatever the user's culture. Seconds are dropped here, so the range
+                            // has minute resolution.
+                            string stringTimeFrom = DateTimeFrom_in.ToUniversalTime().ToString("HH:mm", CultureInfo.InvariantCulture);
                             string stringDateTimeFromInvariant = string.Format("{0} {1}", stringDateTimeFrom, stringTimeFrom);
 
 
                             // Convert SCCM dates to invariant.
                             string stringDateTimeTo = DateTimeTo_in.ToUniversalTime().ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
-                            string stringTimeTo = DateTimeTo_in.ToUniversalTime().ToShortTimeString();
+                            string stringTimeTo = DateTimeTo_in.ToUniversalTime().ToString("HH:mm", CultureInfo.InvariantCulture);
                             string stringDateTimeToInvariant = string.Format("{0} {1}", stringDateTimeTo, stringTimeTo);
 
 
                             // Parse invariant dates so that they are .Net compatible.
-                            DateTime DateTimeFrom = DateTime.Parse(stringDateTimeFromInvariant);
+                            DateTime DateTimeFrom = DateTime.Parse(stringDateTimeFromInvariant, CultureInfo.InvariantCulture);
                             // The re-parsed value is rendered as "yyyy-MM-dd HH:mm:ss:fff" for
                             // comparison against b.Time. Because the time was truncated to
                             // minutes, the milliseconds always come out as 000.
                             string stringDateTimeFromQueryParameter = DateTimeFrom.ToString("yyyy-MM-dd HH:mm:ss:fff");
 
 
-                            DateTime DateTimeTo = DateTime.Parse(stringDateTimeToInvariant);
+                            DateTime DateTimeTo = DateTime.Parse(stringDateTimeToInvariant, CultureInfo.InvariantCulture);
                             string stringDateTimeToQueryParameter = DateTimeTo.ToString("yyyy-MM-dd HH:mm:ss:fff");
 
 
@@ -1286,12 +1317,13 @@ namespace secRMMExcelWorkbook
                     {
                         m_stringExceptionMessage = "Failed to read status message: " + smsException.Message;
                     }
+                    wqlConnection.Dispose();
                 }   // end of  if (wqlConnection != null)
             }    // end of if (dialogResult != DialogResult.Cancel)
 
 
             // Show message box about exception.
-            if ((boolReturnValue == false) && !string.IsNullOrEmpty(m_stringExceptionMessage) && (boolSuppressErrors_in == false))
+            if ((dialogResult != DialogResult.Cancel) && (boolReturnValue == false) && !string.IsNullOrEmpty(m_stringExceptionMessage) && (boolSuppressErrors_in == false))
             {
                 // Close splash screen.
                 SplashScreen.CloseSplashScreen();
@@ -1437,7 +1469,7 @@ namespace secRMMExcelWorkbook
 
 
             // Show message box about exception.
-            if ((boolReturnValue == false) && !string.IsNullOrEmpty(m_stringExceptionMessage) && (boolSuppressErrors_in == false))
+            if ((dialogResult != DialogResult.Cancel) && (boolReturnValue == false) && !string.IsNullOrEmpty(m_stringExceptionMessage) && (boolSuppressErrors_in == false))
             {
                 // Close splash screen.
                 SplashScreen.CloseSplashScreen();
@@ -1507,8 +1539,8 @@ namespace secRMMExcelWorkbook
             }
             catch (Exception exception)
             {
-                // Failures are reported in the returned code and by closing the splash, not by
-                // throwing. This lets a caller decide whether to keep reading.
+                // Failures are reported in the returned code and a message box after closing the
+                // splash, not by throwing. This lets a caller decide whether to keep reading.
                 string stringError = "ProcessEventRecord: Exception\n" + exception.Message + "\nEvent ID: " + longId_in.ToString() + ", Date: " + DateTimeCreated_in.ToString() + ", Computer: " + stringMachineName_in + "";
                 intReturnValue = -1;
 
@@ -1521,6 +1553,7 @@ namespace secRMMExcelWorkbook
                     intReturnValue = -2;
                 }
                 SplashScreen.CloseSplashScreen();
+                MessageBox.Show(stringError);
             }
 
             // Done.
@@ -1567,7 +1600,7 @@ namespace secRMMExcelWorkbook
 
 
                         // Connect to remote machine with custom credentials.
-                        eventLogSessionCustomCredentials = new EventLogSession(m_stringCurrentSecRMMDataSourceComputerName, "", stringUsername, secureString, System.Diagnostics.Eventing.Reader.SessionAuthentication.Negotiate);
+                        eventLogSessionCustomCredentials = new EventLogSession(m_stringCurrentSecRMMDataSourceComputerName, stringDomain, stringUsername, secureString, System.Diagnostics.Eventing.Reader.SessionAuthentication.Negotiate);
                         // EventLogSession keeps what it needs from the SecureString, so the
                         // SecureString is disposed right after the session is created.
                         secureString.Dispose();

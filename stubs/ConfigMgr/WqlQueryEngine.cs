@@ -15,7 +15,7 @@ using System.Text.RegularExpressions;
 
 namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
 {
-    public class WqlConnectionManager
+    public class WqlConnectionManager : IDisposable
     {
         private WqlQueryProcessor m_QueryProcessor = null;
 
@@ -24,6 +24,8 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         }
 
         public WqlQueryProcessor QueryProcessor { get { return m_QueryProcessor; } }
+
+        public void Dispose() { m_QueryProcessor = null; }
 
         /// <summary>Connects as the current user; only this machine can be reached.</summary>
         public void Connect(string stringServer_in)

@@ -36,13 +36,14 @@ namespace System.Diagnostics.Eventing.Reader
         public EventLogNotFoundException(string message) : base(message) { }
     }
 
-    public class EventLogSession
+    public class EventLogSession : IDisposable
     {
         internal readonly string m_stringComputer;
 
         public EventLogSession() { }
         public EventLogSession(string path) { m_stringComputer = path; }
         public EventLogSession(string path, string domain, string user, SecureString password, SessionAuthentication logOnType) { m_stringComputer = path; }
+        public void Dispose() { }
 
         // Throws as an unreachable remote computer does on Windows; this machine's names read the local store.
         internal static void CheckReachable(EventLogSession session)
@@ -167,7 +168,7 @@ namespace System.Diagnostics.Eventing.Reader
         public string FormatDescription() { return m_stringMessage; }
     }
 
-    public class EventLogReader
+    public class EventLogReader : IDisposable
     {
         private readonly List<EventRecord> m_ListRecords;
         private int m_intNext;
@@ -184,6 +185,8 @@ namespace System.Diagnostics.Eventing.Reader
         {
             return m_intNext < m_ListRecords.Count ? m_ListRecords[m_intNext++] : null;
         }
+
+        public void Dispose() { m_intNext = m_ListRecords.Count; }
     }
 
     public class EventLogConfiguration

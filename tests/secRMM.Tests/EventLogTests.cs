@@ -37,7 +37,7 @@ namespace secRMM.Tests
             string stringFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(stringFolder);
             string stringFirst = Path.Combine(stringFolder, "a.evtx"), stringSecond = Path.Combine(stringFolder, "b.evtx");
-            File.WriteAllText(stringSecond, "403\t2024-03-05T10:00:00.000Z\tPC-B\t" + OnlineArchived + "\n");
+            File.WriteAllText(stringSecond, "403\t2024-03-05T10:00:00.000Z\tPC-B\t" + OnlineArchived + "\n400\t2024-03-05T11:00:00.000Z\tPC-C\tDevice online\n");
             File.WriteAllText(stringFirst, "# archive\n400\t2024-03-04T09:00:00.000Z\tPC-A\t" + OnlineArchived + "\n");
 
             // As the Archive check box's file dialog does for two chosen files.
@@ -45,7 +45,11 @@ namespace secRMM.Tests
             object sheet = sheet1.GetType().GetField("m_secRMMExcelSheet", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sheet1);
             SortedList SortedListFiles = new SortedList { { stringSecond, stringSecond }, { stringFirst, stringFirst } };
             sheet.GetType().GetMethod("SetTitle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sheet, new object[] { null, null, null, null, SortedListFiles, null });
-            m_Host.Execute("click buttonGetExistingData");
+            // The record whose message has none of the layout's lines can't make a row: the user is told.
+            string stringMessage = null;
+            TestSupport.Answering(() => m_Host.Execute("click buttonGetExistingData"), () => stringMessage = TestSupport.AnswerMessageBox());
+            Assert.Contains("ProcessEventRecord: Exception", stringMessage);
+            Assert.Contains("Computer: PC-C", stringMessage);
 
             string[] astringRows = TestSupport.Rows(m_Host);
             Assert.Equal(2, astringRows.Length);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Management;
@@ -106,7 +107,17 @@ namespace secRMM.Tests
         public void GetExistingDataFilteredKeepsOnlyMessagesInRange()
         {
             SetConnection(Dns.GetHostName(), "Pa55 word");
-            Assert.Null(Click("buttonGetExistingDataFiltered", new DateTime(2026, 3, 5, 0, 0, 0, DateTimeKind.Utc).ToLocalTime(), new DateTime(2026, 3, 6, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()));
+            // A user whose dates are day first.
+            CultureInfo cultureInfo = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                Assert.Null(Click("buttonGetExistingDataFiltered", new DateTime(2026, 3, 5, 0, 0, 0, DateTimeKind.Utc).ToLocalTime(), new DateTime(2026, 3, 6, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = cultureInfo;
+            }
             string[] stringRows = TestSupport.Rows(m_Host);
             Assert.Single(stringRows);
             Assert.Contains("OFFLINE", stringRows[0]);
@@ -117,6 +128,8 @@ namespace secRMM.Tests
         public void WrongOrMissingConnectionEndsInTheMessageBox()
         {
             SetConnection(null, null);
+            Assert.Null(Click("buttonGetExistingData"));
+            SetConnection("", "Pa55 word");
             Assert.Null(Click("buttonGetExistingData"));
             SetConnection("sccm.invalid", "Pa55 word");
             Assert.Equal("Failed to Connect SCCM. Error: The SMS Provider on sccm.invalid cannot be reached.", Click("buttonGetExistingData"));
