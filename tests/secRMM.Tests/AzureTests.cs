@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -93,20 +92,11 @@ namespace secRMM.Tests
             Assert.Equal(2, Rows(m_Host).Length);
             // Read again by a user whose culture has the Thai Buddhist calendar: the query's range and the rows'
             // times are still read as the service writes them.
-            CultureInfo cultureInfo = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("th-TH");
-            try
+            InCulture("th-TH", () => Click("buttonGetExistingData", () =>
             {
-                Click("buttonGetExistingData", () =>
-                {
-                    AnswerDialog("secret-1", Utc(1, 0, 0), Utc(14, 0, 0), "buttonOK", "fabrikam-tenant");
-                    AnswerMessageBox(DialogResult.Yes);   // clear the worksheet first
-                });
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = cultureInfo;
-            }
+                AnswerDialog("secret-1", Utc(1, 0, 0), Utc(14, 0, 0), "buttonOK", "fabrikam-tenant");
+                AnswerMessageBox(DialogResult.Yes);   // clear the worksheet first
+            }));
             Assert.Contains("tid=fabrikam-tenant;", CachedTokenClaims());   // the second sign-in's own tenant and token
             string[] astringRows = Rows(m_Host);
             Assert.Equal(5, astringRows.Length);

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.Threading;
 using System.Web.Script.Serialization;
 using secRMMParsing;
 using Xunit;
@@ -92,9 +90,7 @@ namespace secRMM.Tests
         [Fact]
         public void Output_keeps_each_value_whole_in_csv_and_json()
         {
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
-            try
+            InCulture("en-GB", () =>
             {
                 DateTime time = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Local);
                 secRMMEventBaseClass record = secRMMEventBaseClass.CreateEventRecord(401, time, "PC1",
@@ -105,11 +101,7 @@ namespace secRMM.Tests
                 var json = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(record.Output("AllColumns", "json"));
                 Assert.Equal(info, json["AdditionalProgramInfo"]);
                 Assert.Equal(time.ToUniversalTime().ToString(), json["Time"]);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            });
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Management;
@@ -108,16 +107,7 @@ namespace secRMM.Tests
         {
             SetConnection(Dns.GetHostName(), "Pa55 word");
             // A user whose dates are day first.
-            CultureInfo cultureInfo = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
-            try
-            {
-                Assert.Null(Click("buttonGetExistingDataFiltered", new DateTime(2026, 3, 5, 0, 0, 0, DateTimeKind.Utc).ToLocalTime(), new DateTime(2026, 3, 6, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = cultureInfo;
-            }
+            TestSupport.InCulture("en-GB", () => Assert.Null(Click("buttonGetExistingDataFiltered", new DateTime(2026, 3, 5, 0, 0, 0, DateTimeKind.Utc).ToLocalTime(), new DateTime(2026, 3, 6, 0, 0, 0, DateTimeKind.Utc).ToLocalTime())));
             string[] stringRows = TestSupport.Rows(m_Host);
             Assert.Single(stringRows);
             Assert.Contains("OFFLINE", stringRows[0]);

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -29,6 +30,15 @@ namespace secRMM.Tests
             if (EventLog.Exists(log))
                 using (EventLog eventLog = new EventLog(log))
                     eventLog.Clear();
+        }
+
+        // Runs the action as a user of that culture does.
+        public static void InCulture(string name, Action action)
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+            try { action(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         // The visible data rows that the host shows (below the title and header rows), in sheet order.
