@@ -193,6 +193,8 @@ namespace secRMM.Tests
             {
                 Form form = WaitForm("secRMMAuthorizationForm");
                 Form formEditor = EditorWithSelection(form, "AllowedPrograms", "sh;/bin/bash", 2);
+                // The user's Open dialog starts in /bin (not in the folder it last saw, which may be gone).
+                Do(formEditor, () => ((OpenFileDialog)formEditor.GetType().GetField("openFileDialog1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(formEditor)).InitialDirectory = "/bin");
                 formEditor.BeginInvoke((Action)(() => Find<Button>(formEditor, "buttonDialogHelper").PerformClick()));
                 Form formOpen = WaitForm("Open");
                 Do(formOpen, () =>
