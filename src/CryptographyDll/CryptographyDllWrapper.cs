@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Text;
 using System.IO;
 using System.Reflection;
 
@@ -59,7 +58,6 @@ namespace CryptographyDll
 		/// </summary>
 		public string Encrypt(string stringToEncrypt_in)
 		{
-			byte[]		ByteArray = null;
 			string		stringAnsiEncryptedData = null;
 
 			if(!m_boolDllIsLoaded){
@@ -81,7 +79,6 @@ namespace CryptographyDll
 					IntPtrArgsData = Marshal.StringToHGlobalUni(stringToEncrypt_in);
 					IntPtrURLEncodedEncryptedData = m_pCryptographyDllEncrypt(IntPtrArgsData, stringToEncrypt_in.Length);
 					stringAnsiEncryptedData = Marshal.PtrToStringAnsi(IntPtrURLEncodedEncryptedData);
-					ByteArray = Encoding.UTF8.GetBytes(stringAnsiEncryptedData);
 				}
 
 				catch(Exception)
@@ -107,7 +104,7 @@ namespace CryptographyDll
 		/// </summary>
 		public string Decrypt(string stringToDecrypt_in)
 		{
-			string		stringEncryptedData = null;
+			string		stringDecryptedData = null;
 
 			if(!m_boolDllIsLoaded){
 				DynamicallyLoadDll();
@@ -125,7 +122,7 @@ namespace CryptographyDll
 				{
 					IntPtrEncryptedData = Marshal.StringToHGlobalUni(stringToDecrypt_in);
 					IntPtrURLEncodedUnEncryptedData = m_pCryptographyDllDecrypt(IntPtrEncryptedData, stringToDecrypt_in.Length);
-					stringEncryptedData = Marshal.PtrToStringUni(IntPtrURLEncodedUnEncryptedData);
+					stringDecryptedData = Marshal.PtrToStringUni(IntPtrURLEncodedUnEncryptedData);
 				}
 
 				catch(Exception ex)
@@ -141,7 +138,7 @@ namespace CryptographyDll
 					}
 				}
 			}
-			return stringEncryptedData;
+			return stringDecryptedData;
 		}
 
 		/// <summary>
@@ -307,7 +304,7 @@ namespace CryptographyDll
 			// The handle, the loaded flag and the delegates are reset, so a second Dispose frees nothing and
 			// a later Encrypt or Decrypt loads the library again.
 			if(m_IntPtrDllHandle != IntPtr.Zero){
-				bool boolRetVal = DynamicDllLoad.FreeLibrary(m_IntPtrDllHandle);
+				DynamicDllLoad.FreeLibrary(m_IntPtrDllHandle);
 				m_IntPtrDllHandle = IntPtr.Zero;
 				m_boolDllIsLoaded = false;
 				m_pCryptographyDllEncrypt = null;
