@@ -185,15 +185,15 @@ namespace secRMMAzureAuthentication
         }
 
         /// <summary>
-        /// The fourth-from-last parameter is matched against certificate subject distinguished
-        /// names, not a file path.
+        /// The certificate name is matched against certificate subject distinguished names, not a
+        /// file path.
         /// </summary>
         public static bool RequestAccessUsingCertificate(
-            String stringTestName_in,
+            String stringFunctionName_in,
             string stringTenantId_in, 
             string stringApplicationId_in, 
             string stringUserId_in, 
-            string stringCertificatePathInLocalStore_in, 
+            string stringCertificateNameInLocalStore_in, 
             string stringRedirectURI_in)
         {
             bool l_bReturnCode = false;
@@ -204,14 +204,14 @@ namespace secRMMAzureAuthentication
             // The authority is built again from this tenant.
             m_stringAzureAuthority = null;
             m_stringAzureApplicationId = stringApplicationId_in;
-            m_stringCertificateNameInLocalStore = stringCertificatePathInLocalStore_in;
+            m_stringCertificateNameInLocalStore = stringCertificateNameInLocalStore_in;
 
             Log("RequestAccessUsingCertificate: Certificate=" + m_stringCertificateNameInLocalStore);
 
             m_enumAuthenticationMethod = _enumAuthenticationMethod.Certificate;
             m_stringErrorMessage = null;
 
-            l_bReturnCode = GetAccess(stringTestName_in);
+            l_bReturnCode = GetAccess(stringFunctionName_in);
 
             if (m_stringErrorMessage != null)
             {
@@ -333,7 +333,7 @@ namespace secRMMAzureAuthentication
 
             if (l_bReturnCode)
             {
-                Log("GetAccessGraphApi: have token for: " + GetResourceLogAnalyticsURI());
+                Log("GetAccessLogAnalytics: have token for: " + GetResourceLogAnalyticsURI());
             }
 
             return l_bReturnCode;
@@ -544,7 +544,7 @@ namespace secRMMAzureAuthentication
 
             l_stringUrlEncodedResourceId = HttpUtility.UrlEncode(stringResourceId_in);
 
-            String RequestString = String.Format(l_stringBodyFormat, m_stringAzureApplicationId, l_stringUrlEncodedResourceId, stringAccessToken_in);
+            String l_stringBodyRequest = String.Format(l_stringBodyFormat, m_stringAzureApplicationId, l_stringUrlEncodedResourceId, stringAccessToken_in);
 
             string l_stringReturnedData = String.Empty;
 
@@ -555,7 +555,7 @@ namespace secRMMAzureAuthentication
            
             // The body is encoded as ASCII, so any non-ASCII character becomes '?'. The resource
             // is URL-encoded, but the id and code are inserted as they are.
-            Byte[] l_RequestBytes = System.Text.Encoding.ASCII.GetBytes(RequestString);
+            Byte[] l_RequestBytes = System.Text.Encoding.ASCII.GetBytes(l_stringBodyRequest);
 
             l_HttpWebRequest.ContentType = @"application/x-www-form-urlencoded";
             // ContentLength must equal the byte count before the request stream is opened. The
@@ -930,11 +930,11 @@ namespace secRMMAzureAuthentication
                 // only by whether a result was stored.
                 task.Wait();
              }
-            catch (AggregateException task)
+            catch (AggregateException ex)
             {
                 m_stringErrorMessage = String.Format("GetAccessTokenForResourceUsingSecretKeyV1: An error occurred while acquiring a token\nTime: {0}\nError: {1}",
                     System.DateTime.Now.ToString(),
-                    task.ToString());
+                    ex.ToString());
             }
 
             l_bReturnCode = m_AuthenticationResultForAcquireToken != null;
