@@ -578,11 +578,9 @@ namespace secRMMAzureAuthentication
                 {
                     l_stringReturnedData = streamReader.ReadToEnd();
 
-                    m_AccessTokenForWebApp = new AccessTokenForWebApp();
-
                     MemoryStream l_MemoryStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(l_stringReturnedData));
 
-                    DataContractJsonSerializer l_DataContractJsonSerializer = new DataContractJsonSerializer(m_AccessTokenForWebApp.GetType());
+                    DataContractJsonSerializer l_DataContractJsonSerializer = new DataContractJsonSerializer(typeof(AccessTokenForWebApp));
 
                     m_AccessTokenForWebApp = (AccessTokenForWebApp)l_DataContractJsonSerializer.ReadObject(l_MemoryStream);
 
@@ -864,11 +862,9 @@ namespace secRMMAzureAuthentication
                 {
                     l_stringReturnedData = streamReader.ReadToEnd();
 
-                    m_AccessTokenForWebApp = new AccessTokenForWebApp();
-
                     MemoryStream l_MemoryStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(l_stringReturnedData));
 
-                    DataContractJsonSerializer l_DataContractJsonSerializer = new DataContractJsonSerializer(m_AccessTokenForWebApp.GetType());
+                    DataContractJsonSerializer l_DataContractJsonSerializer = new DataContractJsonSerializer(typeof(AccessTokenForWebApp));
 
                     m_AccessTokenForWebApp = (AccessTokenForWebApp)l_DataContractJsonSerializer.ReadObject(l_MemoryStream);
 
@@ -944,9 +940,7 @@ namespace secRMMAzureAuthentication
                 SetAccessTokenFromAuthenticationResult(stringResourceId_in);
             }
 
-            bool retValue = l_bReturnCode;
-
-            return retValue;
+            return l_bReturnCode;
         }
 
         // Get access token using secret key using V1 end point and flow.
@@ -964,7 +958,6 @@ namespace secRMMAzureAuthentication
             {
                 // TLS 1.2 is set again before every attempt. This is a process-wide setting and
                 // affects all later connections made through ServicePointManager.
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
 
                 retry = false;
@@ -1055,11 +1048,9 @@ namespace secRMMAzureAuthentication
                 {
                     l_stringReturnedData = streamReader.ReadToEnd();
 
-                    m_AccessTokenForWebApp = new AccessTokenForWebApp();
-
                     MemoryStream l_MemoryStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(l_stringReturnedData));
 
-                    DataContractJsonSerializer l_DataContractJsonSerializer = new DataContractJsonSerializer(m_AccessTokenForWebApp.GetType());
+                    DataContractJsonSerializer l_DataContractJsonSerializer = new DataContractJsonSerializer(typeof(AccessTokenForWebApp));
 
                     m_AccessTokenForWebApp = (AccessTokenForWebApp)l_DataContractJsonSerializer.ReadObject(l_MemoryStream);
 
