@@ -817,7 +817,7 @@ namespace secRMMExcelWorkbook
                     int intResultCode = eventRecord.Id;
 
                     // Ignore when user clicks Cancel button.
-                    if (intResultCode == (int)secRMMParsing.secRMMEventIdMapCommon.SECRMM_EVENT_ID_CANCEL_REQUEST)
+                    if (intResultCode == (int)secRMMParsing.secRMMEventIdMap.SECRMM_EVENT_ID_CANCEL_REQUEST)
                     {
                         // Read record.
                         eventRecord = EventLogReader.ReadEvent();
@@ -929,7 +929,7 @@ namespace secRMMExcelWorkbook
 
 
                     // Skip records written when the user has cancelled.
-                    if (longResultCode == (int)secRMMParsing.secRMMEventIdMapCommon.SECRMM_EVENT_ID_CANCEL_REQUEST)
+                    if (longResultCode == (int)secRMMParsing.secRMMEventIdMap.SECRMM_EVENT_ID_CANCEL_REQUEST)
                     {
                         continue;
                     }

@@ -11,12 +11,4 @@ namespace secRMMParsing
         SECRMM_EVENT_ID_TRIAL_MODE = 600,
         SECRMM_EVENT_ID_LICENSE_FAILURE = 601
     }
-
-    /// <summary>
-    /// The same cancel id under the name that the filtered readers use.
-    /// </summary>
-    public enum secRMMEventIdMapCommon
-    {
-        SECRMM_EVENT_ID_CANCEL_REQUEST = (int)secRMMEventIdMap.SECRMM_EVENT_ID_CANCEL_REQUEST
-    }
 }
