@@ -47,7 +47,7 @@ namespace secRMMParsing
             // Lines 1 and 3 are indexed without a length check, so the message must have at least
             // 4 lines or this throws IndexOutOfRangeException.
             ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
-            ProcessDeviceData(m_ArrayOfMessageLines[1]);
+            ProcessDeviceData(m_ArrayOfMessageLines[secRMMEventBaseClass.m_intLineForDevice]);
 
             // The file, program and message fields are still supplied as empty strings so every
             // field of the row is set even though this event has none of them.

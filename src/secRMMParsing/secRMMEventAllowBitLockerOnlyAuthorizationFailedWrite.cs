@@ -52,7 +52,7 @@ namespace secRMMParsing
             // lines come first.
             ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
             // Line 1 holds the device in every event type shown.
-            ProcessDeviceData(m_ArrayOfMessageLines[1]);
+            ProcessDeviceData(m_ArrayOfMessageLines[secRMMEventBaseClass.m_intLineForDevice]);
 
             // Argument order is target then source, matching the line order above.
             ProcessFilesData(m_ArrayOfMessageLines[m_intLineForTargetFile], m_ArrayOfMessageLines[m_intLineForSourceFile]);

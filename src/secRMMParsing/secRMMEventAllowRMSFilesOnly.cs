@@ -47,7 +47,7 @@ namespace secRMMParsing
             // None of these reads is length-checked, so a shorter message throws here instead of
             // yielding empty fields.
             ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
-            ProcessDeviceData(m_ArrayOfMessageLines[1]);
+            ProcessDeviceData(m_ArrayOfMessageLines[secRMMEventBaseClass.m_intLineForDevice]);
 
             // Target is passed first, then source, matching their order in the message lines.
             ProcessFilesData(m_ArrayOfMessageLines[m_intLineForTargetFile], m_ArrayOfMessageLines[m_intLineForSourceFile]);

@@ -34,7 +34,7 @@ namespace secRMMParsing
 			// Lines up to 5 are indexed without a check, so the message needs at least six lines.
 			ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
 
-			ProcessDeviceData(m_ArrayOfMessageLines[1]);
+			ProcessDeviceData(m_ArrayOfMessageLines[secRMMEventBaseClass.m_intLineForDevice]);
 
 			ProcessFilesData(m_ArrayOfMessageLines[m_intLineForTargetFile],
 				m_ArrayOfMessageLines[m_intLineForSourceFile]);

@@ -36,7 +36,7 @@ namespace secRMMParsing
 			// here.
 			ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
 
-			ProcessDeviceData(m_ArrayOfMessageLines[1]);
+			ProcessDeviceData(m_ArrayOfMessageLines[secRMMEventBaseClass.m_intLineForDevice]);
 
 			ProcessFilesData(m_ArrayOfMessageLines[m_intLineForTargetFile],
 				m_ArrayOfMessageLines[m_intLineForSourceFile]);

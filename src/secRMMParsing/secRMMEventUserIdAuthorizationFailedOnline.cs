@@ -37,7 +37,7 @@ namespace secRMMParsing
 			// four lines.
 			ProcessUserData(m_ArrayOfMessageLines[m_intLineForUser]);
 
-			ProcessDeviceData(m_ArrayOfMessageLines[1]);
+			ProcessDeviceData(m_ArrayOfMessageLines[secRMMEventBaseClass.m_intLineForDevice]);
 
 			ProcessFilesData("", "");
 
