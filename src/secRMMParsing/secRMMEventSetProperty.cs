@@ -13,7 +13,7 @@ namespace secRMMParsing
 		private const int m_intLineForPropertyName = 3;
 		private const int m_intLineForPropertyValue = 4;
 		/// <summary>
-		/// These positions are instance fields, not constants, because ProcessPropertyData2 shifts
+		/// These positions are instance fields, not constants, because ProcessPropertyData shifts
 		/// them per action; calling it twice on one instance shifts them again.
 		/// </summary>
 		private int m_intLineForPreviousPropertyValue = 5;
@@ -58,9 +58,9 @@ namespace secRMMParsing
 
 			ProcessMessageData("");
 
-			ProcessPropertyData2();
+			ProcessPropertyData();
 
-			// Additional info is optional; its position is only final after ProcessPropertyData2
+			// Additional info is optional; its position is only final after ProcessPropertyData
 			// has shifted it.
 			if (m_ArrayOfMessageLines.Length >= m_intLineForAdditionalEventInfo + 1)
 			{
@@ -69,7 +69,7 @@ namespace secRMMParsing
 		}
 
         // This function will process all possible message lines for property data
-		private void ProcessPropertyData2()
+		private void ProcessPropertyData()
 		{
 		    // Keywords are removed with a case-sensitive Replace; if a keyword is absent the whole
 		    // line is kept.
