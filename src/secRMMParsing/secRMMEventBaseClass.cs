@@ -318,11 +318,11 @@ namespace secRMMParsing
             m_stringMessage = m_stringMessage.Replace(m_MessageSplitFields[m_MessageSplitFields.Length - 1], m_MessageSplitFields[m_MessageSplitFields.Length - 1] + "\n");
             m_ArrayOfMessageLines = m_stringMessage.Split('\n');
 
-            for (int index1 = 0; index1 < m_ArrayOfMessageLines.Length; ++index1)
+            for (int index = 0; index < m_ArrayOfMessageLines.Length; ++index)
             {
                 // TrimEnd strips the trailing space that sat before each inserted newline, and any
                 // trailing '\r'.
-                m_ArrayOfMessageLines[index1] = m_ArrayOfMessageLines[index1].TrimEnd();
+                m_ArrayOfMessageLines[index] = m_ArrayOfMessageLines[index].TrimEnd();
             }
         }
 

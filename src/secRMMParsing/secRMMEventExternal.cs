@@ -55,7 +55,7 @@ namespace secRMMParsing
         {
             bool blIsScanningMessage = false;
             string stringRetVal = null;
-            // Guards only the scan check. Line 458 still reads index 0, so an empty line array
+            // Guards only the scan check. The else branch reads index 0, so an empty line array
             // throws there.
             if (m_ArrayOfMessageLines.Length != 0)
             {
@@ -67,15 +67,15 @@ namespace secRMMParsing
 
             if (blIsScanningMessage)
             {
-                string temp = m_ArrayOfMessageLines[0].Trim();
+                string stringScanMessage = m_ArrayOfMessageLines[0].Trim();
                 // Only the second line is appended, joined by a single space; any later lines are
                 // dropped. For example, "Scanning drive" and "E:" become "Scanning drive E:".
                 if (!(m_ArrayOfMessageLines.Length < 2))
                 {
-                    temp += " ";
-                    temp += m_ArrayOfMessageLines[1];
+                    stringScanMessage += " ";
+                    stringScanMessage += m_ArrayOfMessageLines[1];
                 }
-                stringRetVal = temp;
+                stringRetVal = stringScanMessage;
             }
             else
             {

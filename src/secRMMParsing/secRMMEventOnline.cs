@@ -118,8 +118,8 @@ namespace secRMMParsing
                     {
                         // Each section runs from its prefix up to the next found prefix. With
                         // prefixes at 0 and 25, the first section is characters 0 to 24.
-                        int j = intIndexFoundArray[i + 1] - intIndexFoundArray[i];
-                        additionalInfoValue = stringTemp.Substring(intIndexFoundArray[i], j);
+                        int intSectionLength = intIndexFoundArray[i + 1] - intIndexFoundArray[i];
+                        additionalInfoValue = stringTemp.Substring(intIndexFoundArray[i], intSectionLength);
                     }
                     else
                     {
