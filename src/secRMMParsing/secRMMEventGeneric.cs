@@ -74,8 +74,8 @@ namespace secRMMParsing
             )
         {
 
-            // Removes the first column value added by the base constructor, presumably the event
-            // name, so that the AddValue calls rebuild the row from the supplied values.
+            // Removes the first column value added by the base constructor, the event name, so
+            // that the AddValue calls rebuild the row from the supplied values.
             ListColumValues.RemoveAt(0);
             // The values must be added in FieldOffset order, because each one fills the next slot
             // in ListColumValues.
