@@ -210,9 +210,8 @@ namespace secRMMExcelWorkbook
                             // ReturnValue is read only when the dictionary array is present;
                             // otherwise the result stays 0.
                             uint32Return = (uint)managementBaseObjectOutParameters.Properties["ReturnValue"].Value;
-                            foreach (var x in (System.Array)managementBaseObjectOutParameters.Properties["objectScriptingDictionary"].Value)
+                            foreach (string stringKeyValuePair in (System.Array)managementBaseObjectOutParameters.Properties["objectScriptingDictionary"].Value)
                             {
-                                string stringKeyValuePair = (string)x;
                                 string[] stringSplitter = stringKeyValuePair.Replace("~/~", "~").Split(new char[] { '~' });
                                 if (stringSplitter.Length == 2)
                                 {
@@ -301,110 +300,88 @@ namespace secRMMExcelWorkbook
         /// </summary>
         private void FillInMissingProperties()
         {
-            uint uint32NumPropertiesAdded = 0;
-
             // Fill in properties that do not exist
             if (!m_OrderedDictionaryOfProperties.ContainsKey("MonitorCDROMAndDVD"))
             {
                 m_OrderedDictionaryOfProperties.Add("MonitorCDROMAndDVD", "");
-                uint32NumPropertiesAdded++;
             }
 
             if (!m_OrderedDictionaryOfProperties.ContainsKey("BlockCDROMAndDVDWrites"))
             {
                 m_OrderedDictionaryOfProperties.Add("BlockCDROMAndDVDWrites", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("BlockProgramsOnDevice"))
             {
                 m_OrderedDictionaryOfProperties.Add("BlockProgramsOnDevice", "");
-                uint32NumPropertiesAdded++;
             }
 
             if (!m_OrderedDictionaryOfProperties.ContainsKey("MonitorFloppyDrive"))
             {
                 m_OrderedDictionaryOfProperties.Add("MonitorFloppyDrive", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("LogWriteDetails"))
             {
                 m_OrderedDictionaryOfProperties.Add("LogWriteDetails", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("LogSecurityEventsAsFailures"))
             {
                 m_OrderedDictionaryOfProperties.Add("LogSecurityEventsAsFailures", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("AllowedUsers"))
             {
                 m_OrderedDictionaryOfProperties.Add("AllowedUsers", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("AllowedPrograms"))
             {
                 m_OrderedDictionaryOfProperties.Add("AllowedPrograms", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("AllowedSerialNumbers"))
             {
                 m_OrderedDictionaryOfProperties.Add("AllowedSerialNumbers", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("AllowedDirectories"))
             {
                 m_OrderedDictionaryOfProperties.Add("AllowedDirectories", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("AllowedFileExtensions"))
             {
                 m_OrderedDictionaryOfProperties.Add("AllowedFileExtensions", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("FailWriteIfSourceFileUnknown"))
             {
                 m_OrderedDictionaryOfProperties.Add("FailWriteIfSourceFileUnknown", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("SCCMConnection"))
             {
                 m_OrderedDictionaryOfProperties.Add("SCCMConnection", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("SNMP"))
             {
                 m_OrderedDictionaryOfProperties.Add("SNMP", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("PreApproveSafeCopy"))
             {
                 m_OrderedDictionaryOfProperties.Add("PreApproveSafeCopy", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("RequireSmartPhoneLogin"))
             {
                 m_OrderedDictionaryOfProperties.Add("RequireSmartPhoneLogin", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("AllowedInternalIds"))
             {
                 m_OrderedDictionaryOfProperties.Add("AllowedInternalIds", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("AllowBitLockerOnly"))
             {
                 m_OrderedDictionaryOfProperties.Add("AllowBitLockerOnly", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("ScanDevice"))
             {
                 m_OrderedDictionaryOfProperties.Add("ScanDevice", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("EnableRMS"))
             {
                 m_OrderedDictionaryOfProperties.Add("EnableRMS", "");
-                uint32NumPropertiesAdded++;
             }
             if (!m_OrderedDictionaryOfProperties.ContainsKey("DebugSecRMM"))
             {
@@ -469,7 +446,6 @@ namespace secRMMExcelWorkbook
             {
                 string stringMethodName = "WriteToNTEventLog";
                 ManagementBaseObject managementBaseObjectInParameters = m_ManagementClass.GetMethodParameters(stringMethodName);
-                ManagementBaseObject managementBaseObjectOutParameters;
 
                 // Set up the input parameters
 
@@ -481,8 +457,8 @@ namespace secRMMExcelWorkbook
                 // Set up to receive the results
                 InvokeMethodOptions invokeMethodOptionsResults = new InvokeMethodOptions();
 
-                // Execute the method and obtain the return values.
-                managementBaseObjectOutParameters = m_ManagementClass.InvokeMethod(stringMethodName, managementBaseObjectInParameters, invokeMethodOptionsResults);
+                // Execute the method.
+                m_ManagementClass.InvokeMethod(stringMethodName, managementBaseObjectInParameters, invokeMethodOptionsResults);
             }
             return stringReturn;
         }
