@@ -53,7 +53,7 @@ namespace secRMMExcelWorkbook
             Assembly assembly = null;
             object ReturnValue = null;
             MethodInfo methodInfo = null;
-            MethodInfo methodInfo2 = null;
+            MethodInfo methodInfoPropertyGetter = null;
             PropertyInfo propertyInfo = null;
             ConstructorInfo constructorInfo = null;
             object objClass = null;
@@ -71,11 +71,11 @@ namespace secRMMExcelWorkbook
                     string stringRegistryWindowsSecRMMMMCPath = @"SOFTWARE\Microsoft\MMC\SnapIns\FX:{4bbd4ebc-d808-4efc-b0a6-83c62e4ac931}";
                     string stringRegistryWindowsSecRMMMMCValueName = @"ApplicationBase";
 
-                    // The local hive (Mono has no remote registry; an empty machine name meant this one).
-                    Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine;
-                    using (Microsoft.Win32.RegistryKey key2 = key1.OpenSubKey(stringRegistryWindowsSecRMMMMCPath))
+                    // The local machine's hive.
+                    Microsoft.Win32.RegistryKey registryKeyLocalMachine = Microsoft.Win32.Registry.LocalMachine;
+                    using (Microsoft.Win32.RegistryKey registryKeySecRMMMMC = registryKeyLocalMachine.OpenSubKey(stringRegistryWindowsSecRMMMMCPath))
                     {
-                        stringAssemblyPath = (string)key2.GetValue(stringRegistryWindowsSecRMMMMCValueName);
+                        stringAssemblyPath = (string)registryKeySecRMMMMC.GetValue(stringRegistryWindowsSecRMMMMCValueName);
                     }
                 }
                 catch (Exception exception)
@@ -106,8 +106,8 @@ namespace secRMMExcelWorkbook
                 ReturnValue = methodInfo.Invoke(objClass, aobjParams);
 
                 propertyInfo = type.GetProperty("UserPressedCancelButton");
-                methodInfo2 = propertyInfo.GetGetMethod();
-                ReturnValue = methodInfo2.Invoke(objClass, null);
+                methodInfoPropertyGetter = propertyInfo.GetGetMethod();
+                ReturnValue = methodInfoPropertyGetter.Invoke(objClass, null);
                 // The property is a COM VARIANT_BOOL, where -1 is true and 0 is false, so only -1
                 // counts as a cancel.
                 short shortUserPressedCancelButton = (short)ReturnValue;
@@ -116,14 +116,14 @@ namespace secRMMExcelWorkbook
                 {
                     // Selected Object
                     propertyInfo = type.GetProperty("SelectedObject");
-                    methodInfo2 = propertyInfo.GetGetMethod();
-                    ReturnValue = methodInfo2.Invoke(objClass, null);
+                    methodInfoPropertyGetter = propertyInfo.GetGetMethod();
+                    ReturnValue = methodInfoPropertyGetter.Invoke(objClass, null);
                     string stringReturnedUsers = (string)ReturnValue;
 
                     // SelectedObjectADSPath
                     propertyInfo = type.GetProperty("SelectedObjectADSPath");
-                    methodInfo2 = propertyInfo.GetGetMethod();
-                    ReturnValue = methodInfo2.Invoke(objClass, null);
+                    methodInfoPropertyGetter = propertyInfo.GetGetMethod();
+                    ReturnValue = methodInfoPropertyGetter.Invoke(objClass, null);
                     string stringReturnedUserLDAPPaths = (string)ReturnValue;
 
                     // A null selection leaves the result null instead of an empty string.
@@ -141,7 +141,7 @@ namespace secRMMExcelWorkbook
             finally
             {
                 methodInfo = null;
-                methodInfo2 = null;
+                methodInfoPropertyGetter = null;
                 constructorInfo = null;
                 objClass = null;
                 type = null;
@@ -187,10 +187,10 @@ namespace secRMMExcelWorkbook
 
                 if (stringLDAPPath.Length > 0)
                 {
-                    string stringSid = ParseUserByPath(stringLDAPPath);
-                    if (stringSid != null)
+                    string stringAccountName = ParseUserByPath(stringLDAPPath);
+                    if (stringAccountName != null)
                     {
-                        stringBuilderConfigStringData.Append(stringSid);
+                        stringBuilderConfigStringData.Append(stringAccountName);
 
                         boolAppendedUserBySid = true;
                     }
