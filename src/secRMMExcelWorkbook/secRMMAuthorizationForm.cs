@@ -59,11 +59,11 @@ namespace secRMMExcelWorkbook
         {
             // Stays 0 when an exception is caught, so callers get the same code for a caught
             // failure as for the value assigned below, if that value is also 0.
-            uint lerrorDescription = 0;
+            uint luint32ReturnValue = 0;
             try
             {
                 SecRMMProperties lsecRMMProperties = new SecRMMProperties();
-                lerrorDescription = lsecRMMProperties.GetSecRMMProperties(m_stringCurrentSecRMMDataSourceComputerName, m_stringCurrentSecRMMDataSourceComputerUserId,
+                luint32ReturnValue = lsecRMMProperties.GetSecRMMProperties(m_stringCurrentSecRMMDataSourceComputerName, m_stringCurrentSecRMMDataSourceComputerUserId,
                     m_stringCurrentSecRMMDataSourceComputerPassword, true);
                 // Binding the list makes the grid build its columns from it, because
                 // AutoGenerateColumns is true.
@@ -73,7 +73,7 @@ namespace secRMMExcelWorkbook
             {
                 MessageBox.Show(exception.Message);
             }
-            return lerrorDescription;
+            return luint32ReturnValue;
         }
 
         private void dataGridView1_CellContentClick(object sender, DataGridViewCellEventArgs e)
@@ -186,8 +186,8 @@ namespace secRMMExcelWorkbook
                         // the grid is never updated after that dialog closes.
                         SecRMMWMI lSecRMMWMI = new SecRMMWMI(m_stringCurrentSecRMMDataSourceComputerName, m_stringCurrentSecRMMDataSourceComputerUserId, m_stringCurrentSecRMMDataSourceComputerPassword);
                         FormForSecRMMSNMP formForSecRMMSNMP = new FormForSecRMMSNMP(lSecRMMWMI);
-                        String lsecRMMAllowedSNMPManagers = lSecRMMWMI.GetSecRMMProperty(lstringPropertyCell);
-                        formForSecRMMSNMP.Initialize(lstringPropertyCell, lsecRMMAllowedSNMPManagers);
+                        String lstringSecRMMSNMPSetting = lSecRMMWMI.GetSecRMMProperty(lstringPropertyCell);
+                        formForSecRMMSNMP.Initialize(lstringPropertyCell, lstringSecRMMSNMPSetting);
                         formForSecRMMSNMP.ShowDialog();
                         formForSecRMMSNMP.Dispose();
                     }
@@ -264,17 +264,15 @@ namespace secRMMExcelWorkbook
                 string lstringsecRMMInstallUtilsInstallationDirectory = lstringsecRMMBaseInstallationDirectory + @"\AdminUtils\";
                 if (Directory.Exists(lstringsecRMMInstallUtilsInstallationDirectory))
                 {
-                    // The variable name is shared with the approver handler, but here it holds the
-                    // path to the device-tracker tool.
-                    string lstringsecRMMSafeCopyApproverExecutable = lstringsecRMMInstallUtilsInstallationDirectory + "secRMMDeviceTracker.exe";
-                    if (File.Exists(lstringsecRMMSafeCopyApproverExecutable))
+                    string lstringsecRMMDeviceTrackerExecutable = lstringsecRMMInstallUtilsInstallationDirectory + "secRMMDeviceTracker.exe";
+                    if (File.Exists(lstringsecRMMDeviceTrackerExecutable))
                     {
                         // Prepare the process to run
                         ProcessStartInfo lprocessStartInfo = new ProcessStartInfo();
                         // Enter in the path to the file
                         lprocessStartInfo.CreateNoWindow = false;
                         lprocessStartInfo.UseShellExecute = false;
-                        lprocessStartInfo.FileName = lstringsecRMMSafeCopyApproverExecutable;
+                        lprocessStartInfo.FileName = lstringsecRMMDeviceTrackerExecutable;
                         // Unlike the approver tool, this tool is started with no arguments, so it
                         // is not told which computer is selected.
                         lprocessStartInfo.WindowStyle = ProcessWindowStyle.Normal;
@@ -290,7 +288,7 @@ namespace secRMMExcelWorkbook
                     }
                     else
                     {
-                        System.Windows.Forms.MessageBox.Show(lstringsecRMMSafeCopyApproverExecutable + " not found.");
+                        System.Windows.Forms.MessageBox.Show(lstringsecRMMDeviceTrackerExecutable + " not found.");
                     }
                 }
                 else
