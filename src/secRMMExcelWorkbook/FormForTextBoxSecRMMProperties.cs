@@ -123,7 +123,7 @@ namespace secRMMExcelWorkbook
           this.buttonSafeCopyOrLockDown.Text = "Lockdown";
         }
 
-      string stringSecRMMPropertyValue_in2 = stringSecRMMPropertyValue_in;
+      string stringSecRMMPropertyValueToShow = stringSecRMMPropertyValue_in;
 
       // The checkbox and the "[EnforceWhenPluggedIn]" prefix apply only to these three names, the
       // same set checked in buttonOK_Click.
@@ -139,7 +139,7 @@ namespace secRMMExcelWorkbook
           this.checkBoxEnforceWhenPluggedIn.Checked = true;
           // The prefix is removed so only the list itself is edited. It is restored on save from
           // the checkbox.
-          stringSecRMMPropertyValue_in2 = stringSecRMMPropertyValue_in.Substring(m_stringEnforceWhenPluggedIn.Length);
+          stringSecRMMPropertyValueToShow = stringSecRMMPropertyValue_in.Substring(m_stringEnforceWhenPluggedIn.Length);
         }
         else
         {
@@ -148,7 +148,7 @@ namespace secRMMExcelWorkbook
       }
 
       labelSecRMMPropertyName.Text = stringSecRMMPropertyName_in;
-      textBoxSecRMMPropertyValue.Text = stringSecRMMPropertyValue_in2;
+      textBoxSecRMMPropertyValue.Text = stringSecRMMPropertyValueToShow;
       textBoxSecRMMPropertyValue.Focus();
     }
 
@@ -420,7 +420,7 @@ namespace secRMMExcelWorkbook
     {
       string universalPath = null;
       IntPtr lpBuffer = IntPtr.Zero;
-      int num = 0;
+      int intReturnCode = 0;
 
       try
       {
@@ -428,14 +428,14 @@ namespace secRMMExcelWorkbook
         // This first call passes a zero buffer size so the call reports ERROR_MORE_DATA and fills
         // lpBufferSize with the size it needs. Any other result skips the second call, and
         // universalPath stays null.
-        num = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, (IntPtr)IntPtr.Size, ref lpBufferSize);
+        intReturnCode = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, (IntPtr)IntPtr.Size, ref lpBufferSize);
 
-        if (num == ERROR_MORE_DATA)
+        if (intReturnCode == ERROR_MORE_DATA)
         {
           lpBuffer = Marshal.AllocCoTaskMem(lpBufferSize);
 
-          num = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, lpBuffer, ref lpBufferSize);
-          if (num == NOERROR)
+          intReturnCode = WNetGetUniversalName(localPath, UNIVERSAL_NAME_INFO_LEVEL, lpBuffer, ref lpBufferSize);
+          if (intReturnCode == NOERROR)
           {
             // The buffer holds the info-level-1 structure, whose first field is a pointer. The
             // string data follows it, so reading starts IntPtr.Size bytes in. The read length is
@@ -457,9 +457,9 @@ namespace secRMMExcelWorkbook
 
       // An error message is shown only when no name was obtained and the last call returned a
       // nonzero code.
-      if( (universalPath == null) && (num != 0) )
+      if( (universalPath == null) && (intReturnCode != 0) )
       {
-        Win32Exception e = new Win32Exception(num);
+        Win32Exception e = new Win32Exception(intReturnCode);
         System.Windows.Forms.MessageBox.Show(e.Message);
       }
 
@@ -501,7 +501,6 @@ namespace secRMMExcelWorkbook
 
     private void buttonSafeCopy_Click(object sender, EventArgs e)
     {
-      System.Reflection.Assembly myAssembly = System.Reflection.Assembly.GetExecutingAssembly();
       string executableDir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
       string pathsecRMMSafeCopy = executableDir + "\\UserUtils\\";
       string stringSafeCopyPath = pathsecRMMSafeCopy + "secRMMSafeCopy.exe";
@@ -574,10 +573,10 @@ namespace secRMMExcelWorkbook
     private void buttonAdvancedEditor_Click(object sender, EventArgs e)
     {
       string stringCurrentSecRMMDataSourceComputerName = "Computer";
-      string stringSecRMMPropertyName_in = this.labelSecRMMPropertyName.Text.ToString();
+      string stringSecRMMPropertyName_in = this.labelSecRMMPropertyName.Text;
       string stringSecRMMPropertyValue_in = null;
 
-      if (textBoxSecRMMPropertyValue.Text.ToString().Trim().Length != 0)
+      if (textBoxSecRMMPropertyValue.Text.Trim().Length != 0)
       {
         stringSecRMMPropertyValue_in = textBoxSecRMMPropertyValue.Text.Trim();
       } else
