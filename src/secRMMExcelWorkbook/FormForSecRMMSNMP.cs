@@ -186,7 +186,7 @@ namespace secRMMExcelWorkbook
 		/// </summary>
 		private bool AllValuesCleared()
 		{
-			bool booRes = ( 
+			return ( 
 				( false == checkBoxEnableSecRMMSNMP.Checked )
 				&&
 				( "" == comboBoxSNMPVersion.Text )
@@ -215,8 +215,6 @@ namespace secRMMExcelWorkbook
 				&&
 				( "" == textBoxSNMPv3ContextEngineId.Text ) 
 				);
-
-			return booRes;
 		}
 
 		/// <summary>
@@ -413,7 +411,7 @@ namespace secRMMExcelWorkbook
             const string stringSNMPWriteCommunityOption = "-c";
             const string stringSNMPTrapDestinationOption = "-d";
             const string stringSNMPSysUpTime = "0";
-            const string stringSNMPEnterpriseOidHostAddress = ".1.3.6.1.4.1.38865.0.301";
+            const string stringSNMPEnterpriseOid = ".1.3.6.1.4.1.38865.0.301";
             
             const string stringSNMPv3ContextNameOption = "-n";
             const string stringSNMPv3AuthenticationProtocolOption = "-a";
@@ -470,21 +468,22 @@ namespace secRMMExcelWorkbook
             
 
             // Version 1 appends five trap fields after the destination: the enterprise OID, the
-            // agent address, "6", "0", and then sysUpTime "0".
+            // agent address, the generic trap type "6", the specific trap type "0", and then
+            // sysUpTime "0".
             if ("1" == stringSNMPVersion)
             {
                 string stringSNMPHostAddress = "127.0.0.1";
-                string stringSNMPUptime = "6";
-                string stringSNMPGenericTrapType = "0";
+                string stringSNMPGenericTrapType = "6";
+                string stringSNMPSpecificTrapType = "0";
 
                 stringBuilderCommandLine.Append(" ");
-                stringBuilderCommandLine.Append(stringSNMPEnterpriseOidHostAddress);
+                stringBuilderCommandLine.Append(stringSNMPEnterpriseOid);
                 stringBuilderCommandLine.Append(" ");
                 stringBuilderCommandLine.Append(stringSNMPHostAddress);
                 stringBuilderCommandLine.Append(" ");
-                stringBuilderCommandLine.Append(stringSNMPUptime);
-                stringBuilderCommandLine.Append(" ");
                 stringBuilderCommandLine.Append(stringSNMPGenericTrapType);
+                stringBuilderCommandLine.Append(" ");
+                stringBuilderCommandLine.Append(stringSNMPSpecificTrapType);
                 stringBuilderCommandLine.Append(" ");
                 stringBuilderCommandLine.Append(stringSNMPSysUpTime);
             }
@@ -493,7 +492,7 @@ namespace secRMMExcelWorkbook
                 stringBuilderCommandLine.Append(" ");
                 stringBuilderCommandLine.Append(stringSNMPSysUpTime);
                 stringBuilderCommandLine.Append(" ");
-                stringBuilderCommandLine.Append(stringSNMPEnterpriseOidHostAddress);
+                stringBuilderCommandLine.Append(stringSNMPEnterpriseOid);
             }
             else if ( "3" == stringSNMPVersion )
             {
@@ -604,20 +603,20 @@ namespace secRMMExcelWorkbook
                 stringBuilderCommandLine.Append(" ");
                 stringBuilderCommandLine.Append(stringSNMPSysUpTime);
                 stringBuilderCommandLine.Append(" ");
-                stringBuilderCommandLine.Append(stringSNMPEnterpriseOidHostAddress);
+                stringBuilderCommandLine.Append(stringSNMPEnterpriseOid);
 
             }
 
             // Every version ends with the same single string variable binding: the OID, the type
             // "s" and the value "EXTERNAL".
-            string stringValueTye = "s";
+            string stringValueType = "s";
             string stringVariableOID = ".1.3.6.1.4.1.38865.0.1.0";
             string stringVariableData = "EXTERNAL";
 
             stringBuilderCommandLine.Append(" ");
             stringBuilderCommandLine.Append(stringVariableOID);
             stringBuilderCommandLine.Append(" ");
-            stringBuilderCommandLine.Append(stringValueTye);
+            stringBuilderCommandLine.Append(stringValueType);
             stringBuilderCommandLine.Append(" ");
             stringBuilderCommandLine.Append(stringVariableData);
 
@@ -642,7 +641,7 @@ namespace secRMMExcelWorkbook
         /// the user. Any other Win32Exception is caught and ignored, and other exception types
         /// propagate.
         /// </summary>
-        private void CallNotepad( string string_in )
+        private void CallNotepad( string stringFileName_in )
         {
             string notepadLocation = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\notepad.exe";
 
@@ -651,7 +650,7 @@ namespace secRMMExcelWorkbook
             try
             {
                 proc.StartInfo.FileName = notepadLocation;
-                proc.StartInfo.Arguments = string_in;
+                proc.StartInfo.Arguments = stringFileName_in;
                 proc.StartInfo.CreateNoWindow = true;
                 proc.Start();
             }
