@@ -324,7 +324,7 @@ namespace secRMMExcelWorkbook
         {
             bool boolSomeRowsToProcess = false;
 
-            string stringColumnToSearch = "B:B";
+            string stringColumnToSearch = secRMMExcelSheet.m_stringTimeColumn;
 
             // Rows found by an earlier attempt are not kept.
             m_intExcelRowContainingStartDate = 0;
@@ -334,10 +334,9 @@ namespace secRMMExcelWorkbook
             {
                 //If 3 rows exist, then the first couple rows don't get searched.
                 string stringColumnLetter = stringColumnToSearch.Split(':')[0];
-                int intColumnNumber = m_secRMMExcelSheet.GetColumnNumberFromColumnLetter(stringColumnToSearch);
 
                 // The scan starts at row 3, so rows 1 and 2 are never read as dates.
-                string stringRow = Convert.ToString(Convert.ToInt32("2") + 1);
+                string stringRow = Convert.ToString(Convert.ToInt32(secRMMExcelSheet.m_stringHeaderRow) + 1);
                 Range range = m_secRMMExcelSheet.m_ExcelWorksheet.Range[
                     string.Format("{0}{1}", stringColumnLetter, stringRow),
                     string.Format("{0}{1}", stringColumnLetter, m_secRMMExcelSheet.intCurrentRow.ToString())];
@@ -443,9 +442,8 @@ namespace secRMMExcelWorkbook
             string stringColumnToSearch = GetColumnNameFromChartName(chartItem.m_stringName);
 
             string stringColumnLetter = stringColumnToSearch.Split(':')[0];
-            int intColumnNumber = m_secRMMExcelSheet.GetColumnNumberFromColumnLetter(stringColumnToSearch);
 
-            string stringRow = Convert.ToString(Convert.ToInt32(m_intExcelRowContainingStartDate));
+            string stringRow = Convert.ToString(m_intExcelRowContainingStartDate);
             Range range = m_secRMMExcelSheet.m_ExcelWorksheet.Range[
                 string.Format("{0}{1}", stringColumnLetter, stringRow),
                 string.Format("{0}{1}", stringColumnLetter, m_intExcelRowContainingEndDate.ToString())];
@@ -519,19 +517,19 @@ namespace secRMMExcelWorkbook
 
             if (stringChartName_in == "Events")
             {
-                stringColumnToSearch = "A:A";
+                stringColumnToSearch = secRMMExcelSheet.m_stringEventColumn;
             }
             else if (stringChartName_in == "Users")
             {
-                stringColumnToSearch = "D:D";
+                stringColumnToSearch = secRMMExcelSheet.m_stringUserColumn;
             }
             else if (stringChartName_in == "Computers")
             {
-                stringColumnToSearch = "C:C";
+                stringColumnToSearch = secRMMExcelSheet.m_stringComputerColumn;
             }
             else if (stringChartName_in == "Devices")
             {
-                stringColumnToSearch = "I:I";
+                stringColumnToSearch = secRMMExcelSheet.m_stringSerialNumberColumn;
             }
 
             return stringColumnToSearch;
