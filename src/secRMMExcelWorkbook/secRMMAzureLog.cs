@@ -329,10 +329,10 @@ namespace secRMMExcelWorkbook
             }
 
             int l_intTable = 0;
-            foreach (var l_AzureLogAnalyticsData in m_AzureLogAnalyticsData.tables)
+            foreach (var l_AzureLogAnalyticsTablesData in m_AzureLogAnalyticsData.tables)
             {
                 m_intRecordsRetrievedCount = 0;
-                foreach (var l_stringRowsData in l_AzureLogAnalyticsData.rows)
+                foreach (var l_stringRowsData in l_AzureLogAnalyticsTablesData.rows)
                 {
                     String[] l_AstringrowData = l_AzureLogAnalyticsRowValuesData.tables[l_intTable].rows[m_intRecordsRetrievedCount].ToArray();
                     int l_introwDatacount = 0;
@@ -392,9 +392,9 @@ namespace secRMMExcelWorkbook
                 m_ListOfsecRMMEventGeneric.Clear();
             }
 
-            foreach (var l_AzureLogAnalyticsData in m_AzureLogAnalyticsData.tables)
+            foreach (var l_AzureLogAnalyticsTablesData in m_AzureLogAnalyticsData.tables)
             {
-                foreach (var l_stringRowsData in l_AzureLogAnalyticsData.rows)
+                foreach (var l_stringRowsData in l_AzureLogAnalyticsTablesData.rows)
                 {
                     DateTime l_DateTime = Convert.ToDateTime(l_stringRowsData.Time_s != "" ? l_stringRowsData.Time_s : l_stringRowsData.TimeGenerated, System.Globalization.CultureInfo.InvariantCulture);
 
