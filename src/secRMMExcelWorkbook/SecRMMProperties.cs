@@ -41,7 +41,7 @@ namespace secRMMExcelWorkbook
             uint32ReturnValue=secRMMWMI.GetSecRMMProperties(boolPromptForLogin_in);
             if (uint32ReturnValue !=0 )
             {
-                IDictionaryEnumerator iDictionaryEnumerator = (IDictionaryEnumerator)secRMMWMI.OrderedDictionaryOfProperties.GetEnumerator();
+                IDictionaryEnumerator iDictionaryEnumerator = secRMMWMI.OrderedDictionaryOfProperties.GetEnumerator();
                 while (iDictionaryEnumerator.MoveNext())
                 {
                     SecRMMProperty property = new SecRMMProperty();
