@@ -4,7 +4,6 @@ using System;
 using System.Diagnostics;
 using System.Windows.Forms;
 using Excel = Microsoft.Office.Interop.Excel;
-using Thisworkbook = Microsoft.Office.Interop.Excel;
 using System.Collections.Generic;
 using System.Management;
 using System.ComponentModel;
