@@ -283,9 +283,9 @@ namespace secRMMExcelWorkbook
             // The display name looks like "Name, Version=..., Culture=...". The part before the
             // first comma is the simple name.
             string[] arrayAssemblyNameParts = ResolveEventArgs_in.Name.Split(new char[] { ',' });
-            string fileName = arrayAssemblyNameParts[0];
-            if (!String.IsNullOrEmpty(fileName) &&
-                fileName == m_string_SecRMMRemovableMediaChartsDDE_AssemblyName &&
+            string stringAssemblyName = arrayAssemblyNameParts[0];
+            if (!String.IsNullOrEmpty(stringAssemblyName) &&
+                stringAssemblyName == m_string_SecRMMRemovableMediaChartsDDE_AssemblyName &&
                 foundAssembly == null)
             {
                 if (File.Exists(m_stringAssemblyLocation))
@@ -799,12 +799,12 @@ namespace secRMMExcelWorkbook
                                         (oExcelRangeContentEntireRowValue.ToString().IndexOf("Zip Contents") != -1))
                                     {
                                         // this must be a hash lookup, break it up one per row
-                                        string[] stringArray = oExcelRangeContentEntireRowValue.ToString().Split(new char[] {'\n'});
+                                        string[] stringArrayLines = oExcelRangeContentEntireRowValue.ToString().Split(new char[] {'\n'});
                                         bool boolFirst = false;
-                                        for (int i2 = 0; i2 < stringArray.Length; i2++)
+                                        for (int intLine = 0; intLine < stringArrayLines.Length; intLine++)
                                         {
-                                            if (stringArray[i2] != null &&
-                                                stringArray[i2].Length != 0)
+                                            if (stringArrayLines[intLine] != null &&
+                                                stringArrayLines[intLine].Length != 0)
                                             {
                                                 SecRMMProperty secRMMProperty = new SecRMMProperty();
                                                 if (!boolFirst)
@@ -816,7 +816,7 @@ namespace secRMMExcelWorkbook
                                                 {
                                                     secRMMProperty.Name = "";
                                                 }
-                                                secRMMProperty.Value = stringArray[i2];
+                                                secRMMProperty.Value = stringArrayLines[intLine];
                                                 ListSecRMMProperty.Add(secRMMProperty);
                                                 // Clearing the outer property marks the column as
                                                 // already added line by line, so the add below skips
@@ -825,7 +825,7 @@ namespace secRMMExcelWorkbook
                                                 continue;
                                             }
                                             SecRMMProperty = null;
-                                        } // end of for (int i2 = 0; i2 < stringArray.Length; i2++)
+                                        } // end of for (int intLine = 0; intLine < stringArrayLines.Length; intLine++)
                                     }
                                     else
                                     {
@@ -1568,10 +1568,10 @@ namespace secRMMExcelWorkbook
                         // duplicate key.
                         SortedList SortedListMostRecentArchiveFiles =
                             new SortedList(dlg.SelectedItems.Count);
-                        foreach (string stringArchiveFile1 in dlg.SelectedItems)
+                        foreach (string stringSelectedArchiveFile in dlg.SelectedItems)
                         {
                             SortedListMostRecentArchiveFiles.
-                                Add(stringArchiveFile1, stringArchiveFile1);
+                                Add(stringSelectedArchiveFile, stringSelectedArchiveFile);
                         }
 
                         SetTitle(null, null,
@@ -1892,9 +1892,9 @@ namespace secRMMExcelWorkbook
             int intColumnNumber = GetColumnNumberFromColumnLetter(stringColumnName_in);
 
             String stringTopRow = Convert.ToString(Convert.ToInt32(m_stringHeaderRow) + 1);
-            dynamic dy = m_ExcelWorksheet.Range[m_ArrayHeaderColumnsByLetter[0][0].ToString() + stringTopRow, m_stringLastColumnLetter + intCurrentRow.ToString()];
-            dy.Sort(
-                    dy.Columns[intColumnNumber],
+            dynamic excelRangeData = m_ExcelWorksheet.Range[m_ArrayHeaderColumnsByLetter[0][0].ToString() + stringTopRow, m_stringLastColumnLetter + intCurrentRow.ToString()];
+            excelRangeData.Sort(
+                    excelRangeData.Columns[intColumnNumber],
                     Excel.XlSortOrder.xlAscending, Type.Missing, Type.Missing, Excel.XlSortOrder.xlAscending, Type.Missing, Excel.XlSortOrder.xlAscending,
                     Excel.XlYesNoGuess.xlNo,
                     Type.Missing, Type.Missing, Excel.XlSortOrientation.xlSortColumns,
