@@ -2007,8 +2007,6 @@ namespace secRMMExcelWorkbook
                 }
             }
 
-            Excel.Worksheet worksheetCurrent =
-                Globals.ThisWorkbook.Application.ActiveSheet;
             Excel.Sheets sheets = Globals.ThisWorkbook.Application.Worksheets;
 
             // The new sheet is added after the last sheet and becomes the active one, which is how
@@ -2023,10 +2021,9 @@ namespace secRMMExcelWorkbook
                 Excel.ChartObjects xlCharts =
                             (Excel.ChartObjects)worksheetAdded.ChartObjects(Type.Missing);
 
-                // Cells takes the row first, so intExcelRow counts columns and intExcelColumn
-                // counts rows here. Each chart uses two columns, labels then counts: row 1 holds
-                // the name and the data starts at row 2.
-                int intExcelRow = 1;
+                // Each chart uses two columns, labels then counts: row 1 holds the name and the
+                // data starts at row 2.
+                int intExcelColumn = 1;
 
                 int intChartRowPosition = 0;
                 int intChartColumnPosition = 0;
@@ -2036,33 +2033,33 @@ namespace secRMMExcelWorkbook
                 {
                     if (oChart.m_boolSelected)
                     {
-                        int intExcelColumn = 1;
+                        int intExcelRow = 1;
 
                         // Set the title of the chart
-                        worksheetAdded.Cells[intExcelColumn, intExcelRow].Value =
+                        worksheetAdded.Cells[intExcelRow, intExcelColumn].Value =
                             oChart.m_stringName;
-                        intExcelColumn++;
+                        intExcelRow++;
 
                         // Get the range
-                        string stringChartRowValueColumnLetter = ColumnIndexToColumnLetter(intExcelRow);
-                        string stringChartColumnValueColumnLetter = ColumnIndexToColumnLetter(intExcelRow + 1);
+                        string stringChartRowValueColumnLetter = ColumnIndexToColumnLetter(intExcelColumn);
+                        string stringChartColumnValueColumnLetter = ColumnIndexToColumnLetter(intExcelColumn + 1);
                         worksheetAdded.Range[stringChartRowValueColumnLetter + ":" + stringChartRowValueColumnLetter].NumberFormat = "@"; //Text
                         worksheetAdded.Range[stringChartColumnValueColumnLetter + ":" + stringChartColumnValueColumnLetter].NumberFormat = "0;[Red]0"; // Negative numbers red
 
                         foreach (KeyValuePair<string, int> oColumnChartOccurrance in oChart.m_OrderedDictionaryOfOccurrances)
                         {
-                            worksheetAdded.Cells[intExcelColumn, intExcelRow].Value =
+                            worksheetAdded.Cells[intExcelRow, intExcelColumn].Value =
                                 oColumnChartOccurrance.Key;
-                            worksheetAdded.Cells[intExcelColumn, intExcelRow + 1].Value =
+                            worksheetAdded.Cells[intExcelRow, intExcelColumn + 1].Value =
                                 oColumnChartOccurrance.Value;
 
-                            intExcelColumn++;
+                            intExcelRow++;
                         }
 
                         string stringChartColumnRangeStart = stringChartRowValueColumnLetter + "2";
                         // The range runs from the label column at row 2 to the count column at the
                         // last written row. For example, chart 1 with 3 values gives A2:B4.
-                        string stringChartColumnRangeEnd = stringChartColumnValueColumnLetter + Convert.ToString(intExcelColumn - 1);
+                        string stringChartColumnRangeEnd = stringChartColumnValueColumnLetter + Convert.ToString(intExcelRow - 1);
 
                         Excel.Range excelRange = worksheetAdded.Range[stringChartColumnRangeStart, stringChartColumnRangeEnd];
 
@@ -2084,7 +2081,7 @@ namespace secRMMExcelWorkbook
                         Excel.Chart chart = chartObject.Chart;
 
                         chart.SetSourceData(excelRange, Type.Missing);
-                        chart.ChartType = (Excel.XlChartType)oChart.m_XlChartType;
+                        chart.ChartType = oChart.m_XlChartType;
 
                         chart.ChartWizard(
                             excelRange, // Source
@@ -2099,7 +2096,7 @@ namespace secRMMExcelWorkbook
                             Type.Missing, // Y Title
                             Type.Missing); // Extra title
 
-                        intExcelRow += 2;
+                        intExcelColumn += 2;
 
                         if (intChartSymmetry % 2 != 0)
                         {
