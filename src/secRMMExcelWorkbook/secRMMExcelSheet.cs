@@ -770,8 +770,8 @@ namespace secRMMExcelWorkbook
 
                                 // Column 2 is Time and 15 is Source File Last Write. Both are
                                 // re-emitted in m_stringDateTimeDisplayFormat.
-                                if (j == 2 || // Time
-                                    j == 15)   // Source File Last Write
+                                if (j == (int)secRMMParsing.secRMMEventBaseClass.FieldOffset.Time ||
+                                    j == (int)secRMMParsing.secRMMEventBaseClass.FieldOffset.SourceFileLastWrite)
                                 {
                                     DateTime dtValue = DateTime.Now;
 
