@@ -200,7 +200,7 @@ namespace secRMMExcelWorkbook
         {
             // The letter is the first character of the last column entry. "Y:Y" gives "Y", the
             // right edge of every data range built in this class.
-            m_stringLastColumnLetter = m_ArrayHeaderColumnsByLetter[m_ArrayHeaderColumnsByLetter.Length-1][0].ToString() ?? "";
+            m_stringLastColumnLetter = m_ArrayHeaderColumnsByLetter[m_ArrayHeaderColumnsByLetter.Length-1][0].ToString();
 
             m_ExcelWorksheet = WorksheetBase_in;
             // The name is captured before SetupSecRMMWorkSheet renames the sheet. The double-click
@@ -1827,9 +1827,8 @@ namespace secRMMExcelWorkbook
                     // dialog selection, so they share that folder.
                     string stringPath =
                         Path.GetDirectoryName((string)SortedListArchiveFiles_in.GetByIndex(0));
-                    string stringData = String.Format("{0} archive files from {1}",
+                    m_stringWorkSheetTitle = String.Format("{0} archive files from {1}",
                         SortedListArchiveFiles_in.Count, stringPath);
-                    m_stringWorkSheetTitle = stringData;
                 }
             }
 
