@@ -209,7 +209,7 @@ namespace secRMMExcelWorkbook
                 {
                     if (oSheet.Tag is secRMMExcelSheet)
                     {
-                        oSecRMMExcelSheet = ((secRMMExcelSheet)oSheet.Tag) as secRMMExcelSheet;
+                        oSecRMMExcelSheet = (secRMMExcelSheet)oSheet.Tag;
                     }
                     if (oSecRMMExcelSheet != null)
                     {
