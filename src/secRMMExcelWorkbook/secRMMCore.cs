@@ -1234,22 +1234,22 @@ namespace secRMMExcelWorkbook
 
 
                             // Get each table in the query.
-                            ManagementBaseObject management1 = (ManagementBaseObject)Result["b"].ObjectValue;
-                            ManagementBaseObject management2 = (ManagementBaseObject)Result["c"].ObjectValue;
+                            ManagementBaseObject managementBaseObjectStatusMessage = (ManagementBaseObject)Result["b"].ObjectValue;
+                            ManagementBaseObject managementBaseObjectInsString = (ManagementBaseObject)Result["c"].ObjectValue;
 
 
                             try
                             {
                                 // Table b on SCCM status messages.
-                                ulong ulongRecordID1 = Convert.ToUInt64(management2["RecordID"]);
-                                long longMessageID = Convert.ToInt64(management1["MessageID"]);
-                                DateTime DateTime = ManagementDateTimeConverter.ToDateTime((string)management1["Time"]);
-                                string stringMachineName1 = (string)management1["MachineName"];
+                                ulong ulongRecordID = Convert.ToUInt64(managementBaseObjectInsString["RecordID"]);
+                                long longMessageID = Convert.ToInt64(managementBaseObjectStatusMessage["MessageID"]);
+                                DateTime DateTime = ManagementDateTimeConverter.ToDateTime((string)managementBaseObjectStatusMessage["Time"]);
+                                string stringStatusMessageMachineName = (string)managementBaseObjectStatusMessage["MachineName"];
 
 
                                 // Table c on SCCM status messages.
-                                string stringInsstrvalue = (string)management2["insstrvalue"];
-                                uint ulongInsStrIndex = Convert.ToUInt32(management2["InsStrIndex"]);
+                                string stringInsstrvalue = (string)managementBaseObjectInsString["insstrvalue"];
+                                uint uintInsStrIndex = Convert.ToUInt32(managementBaseObjectInsString["InsStrIndex"]);
 
 
 
@@ -1258,18 +1258,18 @@ namespace secRMMExcelWorkbook
                                 // The first row seen for a RecordID supplies the message id, time
                                 // and machine name. Later rows for the same record only add their
                                 // insertion string.
-                                if (!Dictionary.ContainsKey(ulongRecordID1))
+                                if (!Dictionary.ContainsKey(ulongRecordID))
                                 {
-                                    SCCMStatusMessageClass = new SCCMStatusMessageClass(longMessageID, DateTime, stringMachineName1);
-                                    Dictionary.Add(ulongRecordID1, SCCMStatusMessageClass);
+                                    SCCMStatusMessageClass = new SCCMStatusMessageClass(longMessageID, DateTime, stringStatusMessageMachineName);
+                                    Dictionary.Add(ulongRecordID, SCCMStatusMessageClass);
                                 }
                                 else
                                 {
-                                    SCCMStatusMessageClass = Dictionary[ulongRecordID1];
+                                    SCCMStatusMessageClass = Dictionary[ulongRecordID];
                                 }
                                 if (SCCMStatusMessageClass != null)
                                 {
-                                    SCCMStatusMessageClass.AppendToMessage(ulongInsStrIndex, stringInsstrvalue);
+                                    SCCMStatusMessageClass.AppendToMessage(uintInsStrIndex, stringInsstrvalue);
                                 }
                             }
                             catch (Exception exception)
