@@ -334,7 +334,6 @@ namespace secRMMExcelWorkbook
 
 
                     // Build query.
-                    EventLogQuery = null;
                     EventLogQuery = new EventLogQuery(stringCurrentFilename, PathType.FilePath, queryString);
                     ulong ulongRecordCounterOut = 0;
 
@@ -347,7 +346,7 @@ namespace secRMMExcelWorkbook
 
 
                     // Call function to read the Event Log.
-                    boolReturnValue = this.GetSecRMMEventLogStaticNewAPI2(boolProcessData_in, boolSuppressErrors_in, EventLogQuery, ulongRecordCounter, out ulongRecordCounterOut);
+                    this.GetSecRMMEventLogStaticNewAPI2(boolProcessData_in, boolSuppressErrors_in, EventLogQuery, ulongRecordCounter, out ulongRecordCounterOut);
                     ulongRecordCounter = ulongRecordCounterOut;
                     // After any file has been attempted, the result is forced to true, so the
                     // result depends only on whether at least one non-null key was present.
@@ -538,7 +537,6 @@ namespace secRMMExcelWorkbook
                     string stringMachineName = null;
                     string stringMessage = null;
                     long longResultCode = 0;
-                    int ret = 0;
 
                     foreach (var item in query)
                     {
@@ -558,13 +556,13 @@ namespace secRMMExcelWorkbook
                         }
 
 
-                        DateTimeCreated = (DateTime)item.TimeGenerated;
+                        DateTimeCreated = item.TimeGenerated;
                         stringMachineName = item.MachineName;
                         stringMessage = item.Message;
 
 
                         // Process record.
-                        ret = ProcessEventRecord(longResultCode, DateTimeCreated, stringMachineName, stringMessage);
+                        ProcessEventRecord(longResultCode, DateTimeCreated, stringMachineName, stringMessage);
 
                     }   // end of foreach (var item in query)
 
@@ -800,7 +798,6 @@ namespace secRMMExcelWorkbook
 
 
                 // Read entries.
-                int ret = 0;
                 int intCounter = 0;
                 EventRecord eventRecord = EventLogReader.ReadEvent();
                 while (eventRecord != null)
@@ -915,7 +912,6 @@ namespace secRMMExcelWorkbook
                 string stringMachineName = null;
                 string stringMessage = null;
                 long longResultCode = 0;
-                int ret = 0;
 
                 foreach (var item in query)
                 {
@@ -935,13 +931,13 @@ namespace secRMMExcelWorkbook
                     }
 
 
-                    DateTimeCreated = (DateTime)item.TimeGenerated;
+                    DateTimeCreated = item.TimeGenerated;
                     stringMachineName = item.MachineName;
                     stringMessage = item.Message;
 
 
                     // Process record.
-                    ret = ProcessEventRecord(longResultCode, DateTimeCreated, stringMachineName, stringMessage);
+                    ProcessEventRecord(longResultCode, DateTimeCreated, stringMachineName, stringMessage);
 
                 }   // end of foreach (var item in query)
 
@@ -1119,12 +1115,11 @@ namespace secRMMExcelWorkbook
                             // computed only once per process.
                             if (ClickOnceLocation.stringClickOnceLocation == null)
                             {
-                                ClickOnceLocation.stringClickOnceLocation = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath.ToString());
+                                ClickOnceLocation.stringClickOnceLocation = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                             }
 
 
-                                string stringDecryptedPassword = Decrypt(stringSCCMConnectionArray[intIndex]);
-                                stringSCCMPassword = stringDecryptedPassword;
+                                stringSCCMPassword = Decrypt(stringSCCMConnectionArray[intIndex]);
                             }
                             catch (Exception exception)
                             {
@@ -1376,7 +1371,7 @@ namespace secRMMExcelWorkbook
             // Let app.config file habe access to dlls.
             if (ClickOnceLocation.stringClickOnceLocation == null)
             {
-                ClickOnceLocation.stringClickOnceLocation = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath.ToString());
+                ClickOnceLocation.stringClickOnceLocation = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             }
 
 
@@ -1649,8 +1644,7 @@ namespace secRMMExcelWorkbook
             try
             {
                 // Get EventLogSession in case there are custom credentials.
-                EventLogSession eventLogSessionCustomCredentials = null;
-                eventLogSessionCustomCredentials = GetEventLogSession(false);
+                EventLogSession eventLogSessionCustomCredentials = GetEventLogSession(false);
                 // When GetEventLogSession returns null, a default session for the local computer
                 // is used instead.
                 if (eventLogSessionCustomCredentials == null)
