@@ -768,11 +768,11 @@ namespace secRMMExcelWorkbook
 
 
             // Set string containing query.
-            string DateTimeFrom = DateTimeFrom_in.ToUniversalTime().ToString("u").Replace(" ", "T").Replace("Z", ".000000000Z");
-            string DateTimeTo = DateTimeTo_in.ToUniversalTime().ToString("u").Replace(" ", "T").Replace("Z", ".999999999Z");
+            string stringDateTimeFrom = DateTimeFrom_in.ToUniversalTime().ToString("u").Replace(" ", "T").Replace("Z", ".000000000Z");
+            string stringDateTimeTo = DateTimeTo_in.ToUniversalTime().ToString("u").Replace(" ", "T").Replace("Z", ".999999999Z");
             // This XPath selects events whose creation time lies between the two bounds, with both
             // ends inclusive. Both bounds are in UTC because SystemTime is stored in UTC.
-            string queryString = "*[System[TimeCreated[@SystemTime>='" + DateTimeFrom + "' and @SystemTime<='" + DateTimeTo + "']]]";
+            string queryString = "*[System[TimeCreated[@SystemTime>='" + stringDateTimeFrom + "' and @SystemTime<='" + stringDateTimeTo + "']]]";
 
             // Get EventLogSession in case there are custom credentials.
             EventLogSession eventLogSessionCustomCredentials = null;
