@@ -27,9 +27,9 @@ namespace secRMMExcelWorkbook
             
             m_IWin32Window = IWin32Window_in;
 
-            var l_stringAssemblyLocation = System.Reflection.Assembly.GetExecutingAssembly();
-            var l_stringAssemblyLocationUri = new Uri(l_stringAssemblyLocation.CodeBase);
-            var l_stringFullyQualifiedLocation = Path.GetDirectoryName(l_stringAssemblyLocationUri.LocalPath.ToString());
+            var l_Assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            var l_UriAssemblyLocation = new Uri(l_Assembly.CodeBase);
+            var l_stringFullyQualifiedLocation = Path.GetDirectoryName(l_UriAssemblyLocation.LocalPath);
 
             String l_stringImageLocation = l_stringFullyQualifiedLocation + "\\secRMMLogo.PNG";
 
