@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Reflection;
 
-using Excel = Microsoft.Office.Interop.Excel;
-
 namespace secRMMExcelWorkbook
 {
     partial class secRMMDdeClient
